@@ -1,0 +1,6 @@
+public class AOTDummy
+{
+	public static void Dummy()
+	{
+	}
+}

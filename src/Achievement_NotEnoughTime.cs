@@ -1,0 +1,60 @@
+/*
+ *	NotEnoughTime: Deliver a patient and fill up in less than 10 seconds
+ * 
+ *	fill_fuel = GUI.AnimationReference._isFillingFuel
+ * 	time_remaining = Global.TimeRemaining
+ *	patient_on_board = PatientController.IsDummyOnBoard
+ */
+
+public class Achievement_NotEnoughTime : Achievement
+{
+	public Achievement_NotEnoughTime() : base("ACHIEVEMENT_ID_NOT_ENOUGH_TIME", new string[] { "patient_on_board", "fill_fuel", "time_remaining" })
+	{
+		_completed = IsAchievementUnlocked();
+	}
+	
+	public override void Report(string key, object args)
+	{
+		if(_completed)
+			return;
+
+		if(key == "patient_on_board")
+		{
+			_patient = (bool)args;
+
+			// A new patient boarding clears earlier refuelling so both happen within one delivery.
+			if(_patient)
+				_fuel = false;
+		}
+		
+		if(key == "fill_fuel" && _patient)
+		{
+			_fuel = true;
+			// Refuelling requires a fresh time report afterwards.
+			_time = false;
+		}
+
+		if(key == "time_remaining")
+		{
+			// Compared against 100 as the code stands.
+			_time = System.Convert.ToInt32(args) >= 100;
+		}
+
+		if(_fuel && _patient && _time)
+		{
+			_completed = true;
+			UnlockAchievement();
+		}
+	}
+	
+	/// <summary>
+	/// Empty so old tracked values cannot complete it at registration.
+	/// </summary>
+	public override void Initialize(string key, object arg)
+	{
+	}
+
+	private bool _fuel;
+	private bool _patient;
+	private bool _time;
+}

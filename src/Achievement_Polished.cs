@@ -1,0 +1,41 @@
+/*
+ *	Polished: Change your custom color in stylist while a patient is on board.
+ *	
+ *	wash = StyleSheet.OnStyleApply
+ * 	patient_on_board = PatientController.IsDummyOnBoard
+ */
+
+public class Achievement_Polished : Achievement
+{
+	public Achievement_Polished() : base("ACHIEVEMENT_ID_POLISHED", new string[] { "wash", "patient_on_board" })
+	{
+		_completed = IsAchievementUnlocked();
+	}
+	
+	public override void Report(string key, object args)
+	{
+		if(!_completed)
+		{
+			// Wash counts only while the last patient report was true.
+			if(key == "patient_on_board")
+			{
+				_patient = (bool)args;
+			}
+			
+			if(key == "wash" && _patient)
+			{				
+				_completed = true;
+				UnlockAchievement();
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Empty so a stored patient flag is not replayed on registration.
+	/// </summary>
+	public override void Initialize(string key, object arg)
+	{
+	}
+	
+	private bool _patient;
+}
