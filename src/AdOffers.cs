@@ -1,5 +1,5 @@
 using UnityEngine;
-using PelneVia;
+using static SSTools;
 
 /// <summary>
 /// Base for ad providers. The defaults report nothing ready and no user id, and Initialize,

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PelneVia;
+using static SSTools;
 
 /// <summary>
 /// Modal panel offering money packs or an ad reward. Each Show arms it once, and the first buy, ad

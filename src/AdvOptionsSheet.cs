@@ -2,7 +2,7 @@ using UnityEngine;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
-using PelneVia;
+using static SSTools;
 
 public class AdvOptionsSheet : MenuSheet
 {

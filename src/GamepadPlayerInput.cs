@@ -1,5 +1,5 @@
 using UnityEngine;
-using SSTools;
+using static SSTools;
 
 // Driver input read from gamepad axes and buttons.
 public class GamepadPlayerInput : PlayerInput

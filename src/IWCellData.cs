@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MiniJSON;
 
 /// <summary>
 /// Holds one map cell's saved layout; Data turns it into a MiniJSON dictionary and back, using the
@@ -18,6 +17,12 @@ public class IWCellData {
 	public int maxnpcs;
 	public int minnpcs;
 	public IWSubLevel sublevel;
+
+	public IWCellData() : this(0, null) {
+	}
+
+	public IWCellData(int prefid) : this(prefid, null) {
+	}
 
 	public IWCellData(int prefid, IWCell c) {
 		this.prefabid = prefid;

@@ -116,7 +116,7 @@ public class IWDepot : IWAsset {
 				cell.enabled = true;
 				foreach(IWAsset a in cell.Assets) {
 					// Only standard-distance assets are shown again on exit.
-					if(a != this && a.DrawDistance == IWAssetDrawDistance.StandardDistance) {
+					if(a != this && a.DrawDistance == IWDrawDistance.Always) {
 						a.Show(true);
 					}
 				}

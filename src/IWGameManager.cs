@@ -1,4 +1,3 @@
-using LS.SSA3D;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -88,7 +87,7 @@ public class IWGameManager : CarGameManager
         {
             if (_stats == null)
             {
-                _stats = LocalPlayer.Instance().ActiveProfile.AddStats();
+                _stats = global::LocalPlayer.Instance().ActiveProfile.AddStats();
                 _stats.VehicleId = _local.VehicleID;
             }
 
@@ -99,8 +98,6 @@ public class IWGameManager : CarGameManager
     protected override void Start()
     {
         base.Start();
-
-        IWGameData gamedata = GameData;
 
         _iw = IWManager.Instance;
 

@@ -1538,7 +1538,7 @@ public class IWManager : MonoBehaviour
 			return;
 		}
 		if (_onCellChanged != null) {
-			_onCellChanged(c, wp);
+			_onCellChanged(new object[] { c, wp });
 		}
 		if (_route == null || _route.Count == 0 || _routeTarget == null) {
 			return;
@@ -1561,7 +1561,7 @@ public class IWManager : MonoBehaviour
 			}
 			foreach (IWDestination dest in c.Destinations) {
 				if (((int)dest.AccessFrom & (int)_routeTarget.entry) > 0 && dest.Type == _routeTarget.type) {
-					_onTargetReached(dest, _routeTarget, _routeIdx, _route.Count);
+					_onTargetReached(new object[] { dest, _routeTarget, _routeIdx, _route.Count });
 					break;
 				}
 			}
@@ -1654,7 +1654,7 @@ public class IWManager : MonoBehaviour
 					if (_onNextTarget != null && pd.key == _routeTarget.key && pd.key == nextc.GetKey()) {
 						foreach (IWDestination dest in nextc.Destinations) {
 							if (((int)dest.AccessFrom & (int)_routeTarget.entry) > 0 && dest.Type == _routeTarget.type) {
-								_onNextTarget(dest, _routeTarget, _routeIdx, _route.Count);
+								_onNextTarget(new object[] { dest, _routeTarget, _routeIdx, _route.Count });
 								break;
 							}
 						}

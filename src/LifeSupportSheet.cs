@@ -196,8 +196,8 @@ public class LifeSupportSheet : SSMenuSheet
 		if (r.IsResponseSuccess())
 		{
 			// Funds and item come from the server response, not from local state.
-			this._local.Funds = PelneVia.GetDictInt("funds", r.Dict);
-			int dictInt = PelneVia.GetDictInt("itemid", r.Dict);
+			this._local.Funds = SSTools.GetDictInt("funds", r.Dict);
+			int dictInt = SSTools.GetDictInt("itemid", r.Dict);
 			LifeSupportProperties lifeSupport = this._vehicle.GetLifeSupport(dictInt);
 			lifeSupport.Owned = true;
 			// The panel is refreshed only if that item is still selected; the player may have
@@ -256,8 +256,8 @@ public class LifeSupportSheet : SSMenuSheet
 	{
 		if (r.IsResponseSuccess())
 		{
-			this._local.Funds = PelneVia.GetDictInt("funds", r.Dict);
-			int dictInt = PelneVia.GetDictInt("itemid", r.Dict);
+			this._local.Funds = SSTools.GetDictInt("funds", r.Dict);
+			int dictInt = SSTools.GetDictInt("itemid", r.Dict);
 			LifeSupportProperties lifeSupport = this._vehicle.GetLifeSupport(dictInt);
 			lifeSupport.Owned = false;
 			if (this._current == lifeSupport)

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PelneVia;
+using static SSTools;
 
 /// <summary>
 /// Pedestrian that follows chains of NPCMovementTarget using a CharacterController and root motion,

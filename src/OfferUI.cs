@@ -1,5 +1,5 @@
 using UnityEngine;
-using PelneVia;
+using static SSTools;
 
 /// <summary>
 /// Reward-for-video prompt. Type 1 gives funds, 2 burns garbage and 3 cleans the vehicle. Other

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using SSTools;
+using static SSTools;
 using MFAds;
 
 public class TollUI : MonoBehaviour {

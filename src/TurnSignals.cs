@@ -66,7 +66,7 @@ public class TurnSignals : MonoBehaviour
 		DirLeftMat.SetFloat("_Intensity", InitialIntensity);
 		DirRightMat.SetFloat("_Intensity", InitialIntensity);
 
-		if (_phaseCallback != null) _phaseCallback(_left, _right, false);
+		if (_phaseCallback != null) _phaseCallback(new object[] { _left, _right, false });
 	}
 	
 	void FixedUpdate()
@@ -92,7 +92,7 @@ public class TurnSignals : MonoBehaviour
 					
 					// The callback gets true at the peak and false once on the way down, so
 					// listeners see one on/off per blink.
-					if (_phaseCallback != null) _phaseCallback(_left, _right, true);
+					if (_phaseCallback != null) _phaseCallback(new object[] { _left, _right, true });
 					_phaseEventDone = false;
 					NGUITools.PlaySound(BlinkAudio, 0.3f);
 				}
@@ -105,7 +105,7 @@ public class TurnSignals : MonoBehaviour
 				if (_phaseEventDone == false)
 				{
 					_phaseEventDone = true;
-					if (_phaseCallback != null) _phaseCallback(_left, _right, false);
+					if (_phaseCallback != null) _phaseCallback(new object[] { _left, _right, false });
 				}
 				if (intensityValue > startValue)
 				{
@@ -140,7 +140,7 @@ public class TurnSignals : MonoBehaviour
 				DirLeftMat.SetFloat("_Intensity",InitialIntensity);
 				DirRightMat.SetFloat("_Intensity",InitialIntensity);
 
-                if (_phaseCallback != null) _phaseCallback(_left, _right, false);
+                if (_phaseCallback != null) _phaseCallback(new object[] { _left, _right, false });
             }
 		}
 	}

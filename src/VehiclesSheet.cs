@@ -34,7 +34,7 @@ public class VehiclesSheet : SSMenuSheet {
 		if(_init == true)
 		{
 			_init = false;
-			Grid.gameObject.FindInParents<UIPanel>().UpdateAnchors();
+			NGUITools.FindInParents<UIPanel>(Grid.gameObject).UpdateAnchors();
 			Grid.Reposition();
 			CoC.CenterOn(_initialCenterOn);
 		}

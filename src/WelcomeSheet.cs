@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using UnityEngine.Purchasing;
-using MapboxDirectionsSpace;
 using TMPro;
 
 public class WelcomeSheet : SSMenuSheet
@@ -256,7 +255,7 @@ public class WelcomeSheet : SSMenuSheet
             dict.Add("save", save);
             dict.Add("ss", LocalPlayer.GetSaveSerial(save, _local.ActiveProfile.SaveKey, _api.Offset));
             dict.Add("id", _local.ActiveProfile.ID);
-            _api.SendRequest("/putsave/", dict);
+            _api.SendRequest("/putsave/", dict, null);
         }
 
         if (_local.Patients == 0)
