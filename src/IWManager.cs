@@ -1238,7 +1238,7 @@ public class IWManager : MonoBehaviour
 								// When either check rejects the destination, the next destination
 								// slot of the same cell is tried. When both checks are null, no
 								// asset lookup is done at all.
-								if ((customCheck != null && !customCheck(assetd)) || (advCheck != null && !advCheck(cd, assetd, pd))) {
+								if ((customCheck != null && !customCheck(assetd)) || (advCheck != null && !advCheck(new object[] { cd, assetd, pd }))) {
 									continue;
 								}
 							}

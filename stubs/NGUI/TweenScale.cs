@@ -1,0 +1,24 @@
+// Stand-in for the NGUI UI library (TweenScale): tweens the local scale of its object.
+using UnityEngine;
+
+public class TweenScale : UITweener
+{
+	public Vector3 from = Vector3.one;
+	public Vector3 to = Vector3.one;
+
+	public Vector3 value
+	{
+		get { return transform.localScale; }
+		set { transform.localScale = value; }
+	}
+
+	public void SetStartToCurrentValue()
+	{
+		from = value;
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = Vector3.Lerp(from, to, factor);
+	}
+}

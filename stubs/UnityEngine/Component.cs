@@ -1,0 +1,189 @@
+// Stand-in for the Unity engine (UnityEngine): a component lives on a GameObject and forwards lookups and messages to it.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions
+	{
+		RequireReceiver = 0,
+		DontRequireReceiver = 1
+	}
+
+	public class Component : Object
+	{
+		internal GameObject _gameObject;
+
+		public GameObject gameObject
+		{
+			get { return _gameObject; }
+		}
+
+		public Transform transform
+		{
+			get { return _gameObject != null ? _gameObject.transform : null; }
+		}
+
+		public override string name
+		{
+			get { return _gameObject != null ? _gameObject.name : _name; }
+			set
+			{
+				if (_gameObject != null)
+				{
+					_gameObject.name = value;
+				}
+				else
+				{
+					_name = value;
+				}
+			}
+		}
+
+		public string tag
+		{
+			get { return _gameObject.tag; }
+			set { _gameObject.tag = value; }
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return _gameObject.CompareTag(tag);
+		}
+
+		public T GetComponent<T>()
+		{
+			return _gameObject.GetComponent<T>();
+		}
+
+		public Component GetComponent(Type type)
+		{
+			return _gameObject.GetComponent(type);
+		}
+
+		public Component GetComponent(string type)
+		{
+			return _gameObject.GetComponent(type);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			return _gameObject.GetComponents<T>();
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			return _gameObject.GetComponents(type);
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return _gameObject.GetComponentInChildren<T>();
+		}
+
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			return _gameObject.GetComponentInChildren<T>(includeInactive);
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return _gameObject.GetComponentInChildren(type);
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return _gameObject.GetComponentsInChildren<T>();
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return _gameObject.GetComponentsInChildren<T>(includeInactive);
+		}
+
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
+		{
+			_gameObject.GetComponentsInChildren<T>(includeInactive, result);
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		{
+			return _gameObject.GetComponentsInChildren(type, includeInactive);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			return _gameObject.GetComponentInParent<T>();
+		}
+
+		public Component GetComponentInParent(Type type)
+		{
+			return _gameObject.GetComponentInParent(type);
+		}
+
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			return _gameObject.GetComponentsInParent<T>(includeInactive);
+		}
+
+		public void SendMessage(string methodName)
+		{
+			_gameObject.SendMessage(methodName);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			_gameObject.SendMessage(methodName, value);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			_gameObject.SendMessage(methodName, options);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			_gameObject.SendMessage(methodName, value, options);
+		}
+
+		public void BroadcastMessage(string methodName)
+		{
+			_gameObject.BroadcastMessage(methodName);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter)
+		{
+			_gameObject.BroadcastMessage(methodName, parameter);
+		}
+
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
+		{
+			_gameObject.BroadcastMessage(methodName, options);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			_gameObject.BroadcastMessage(methodName, parameter, options);
+		}
+
+		public void SendMessageUpwards(string methodName)
+		{
+			_gameObject.SendMessageUpwards(methodName);
+		}
+
+		public void SendMessageUpwards(string methodName, object value)
+		{
+			_gameObject.SendMessageUpwards(methodName, value);
+		}
+
+		public void SendMessageUpwards(string methodName, SendMessageOptions options)
+		{
+			_gameObject.SendMessageUpwards(methodName, options);
+		}
+
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		{
+			_gameObject.SendMessageUpwards(methodName, value, options);
+		}
+	}
+}
