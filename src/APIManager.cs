@@ -236,7 +236,10 @@ public class APIManager : MonoBehaviour {
 					AddLocalVehicle(iid);
 				}
 				else
+				{
+					resp["status"] = "fail";
 					resp.Add("error", "errNoFunds");
+				}
 				resp.Add("funds", Funds);
 				resp.Add("itemid", iid);
 			}
@@ -267,7 +270,10 @@ public class APIManager : MonoBehaviour {
 					_items.Add(iid);
 				}
 				else
+				{
+					resp["status"] = "fail";
 					resp.Add("error", "errNoFunds");
+				}
 				resp.Add("funds", Funds);
 				resp.Add("itemid", iid);
 			}

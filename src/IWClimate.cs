@@ -525,12 +525,11 @@ public class IWClimate : MonoBehaviour {
 	public void Pause() {
 		if(this._timeTimer != null) {
 			this._timeTimer.Cancel();
+			this._timeTimer = null;
 		}
 	}
 	
 	public void Resume() {
-		// Pause cancels the timer but keeps the reference, so Resume calls OnTime only while
-		// _timeTimer is null.
 		if(this._timeTimer == null) {
 			OnTime();
 		}

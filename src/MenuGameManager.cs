@@ -464,6 +464,7 @@ public class MenuGameManager : MonoBehaviour
     {
       _offerTimer.Cancel();
     }
+    MFADManager.ShowVideo = () => OnOfferAdCompleted(type);
   }
 
   // callback when an ad has been completed

@@ -208,7 +208,7 @@ public class TrafficSystem : MonoBehaviour
 			SimpleTraffic simple = go.GetComponent<SimpleTraffic>();
 			TrafficLogic logic = go.GetComponent<TrafficLogic>();
 
-			_spawns.RemoveAt(idx);
+			_spawns.Remove(spwn);
 			go.transform.position = spwn.position;
 			go.transform.rotation = spwn.rotation;
 

@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The start: does the Unity player's part and no more. It registers one builder per scene the game
+/// names, loads "Intro", runs frames until the main menu is up and, with standard input, plays one
+/// line per thing a player or the world does.
+/// </summary>
+public static class Program
+{
+	private const int MaxStartFrames = 3000;
+
+	public static int Main(string[] args)
+	{
+		UILabel.PrintChanges = true;
+
+		SceneManager.RegisterBuilder("Intro", IntroScene.Build);
+		SceneManager.RegisterBuilder("LevelLoader", LevelLoaderScene.Build);
+		SceneManager.RegisterBuilder("Menu", MenuScene.Build);
+		// "IW_World" (the driving world) is registered here by its own builder when it is written:
+		// SceneManager.RegisterBuilder("IW_World", WorldScene.Build);
+
+		SceneManager.LoadScene("Intro");
+		if (!RunToMainMenu())
+		{
+			Console.WriteLine("== the main menu did not come up ==");
+			Show();
+			return 1;
+		}
+
+		Console.WriteLine("== main menu up ==");
+		Show();
+
+		// Standard input redirected from an empty source (CI's </dev/null) gives no line, the same
+		// as no input at all.
+		if (!Console.IsInputRedirected)
+			return 0;
+
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				continue;
+
+			Console.WriteLine("> " + line);
+			if (!Do(line))
+				break;
+
+			// The game asked to quit (Application.Quit): the frame that sends OnApplicationQuit is
+			// its last.
+			if (EngineLoop.QuitRequested)
+			{
+				EngineLoop.Step();
+				Console.WriteLine("== the game quit ==");
+				break;
+			}
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// Runs frames until the welcome sheet is shown and the login answered, then a second more so
+	/// the fade and notifications settle.
+	/// </summary>
+	private static bool RunToMainMenu()
+	{
+		for (int i = 0; i < MaxStartFrames; i++)
+		{
+			EngineLoop.Step();
+			if (IsMainMenuUp())
+			{
+				EngineLoop.Run(30);
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private static bool IsMainMenuUp()
+	{
+		MenuGameManager menu = MenuGameManager.Instance;
+		if (menu == null || menu.SheetManager == null)
+			return false;
+
+		return menu.SheetManager.ActiveSheet == menu.WelcomeSheet && LocalPlayer.Instance().Online;
+	}
+
+	private static bool Do(string line)
+	{
+		int space = line.IndexOf(' ');
+		string cmd = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
+		string arg = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+
+		switch (cmd)
+		{
+			case "quit":
+				return false;
+			case "frames":
+				EngineLoop.Run(int.Parse(arg));
+				break;
+			case "click":
+				Click(arg);
+				break;
+			case "key":
+				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+				break;
+			case "enter":
+				Trigger(arg, "OnTriggerEnter");
+				break;
+			case "exit":
+				Trigger(arg, "OnTriggerExit");
+				break;
+			case "show":
+				Show();
+				break;
+			default:
+				Console.WriteLine("unknown: " + line + " (click PATH, frames N, key NAME, enter NAME, exit NAME, show, quit)");
+				break;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// What NGUI's UICamera does for a tap on a widget: the OnClick message to the object hit.
+	/// </summary>
+	private static void Click(string path)
+	{
+		GameObject go = Find(path);
+		if (go == null)
+		{
+			Console.WriteLine("no active object '" + path + "'");
+			return;
+		}
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	/// <summary>
+	/// The trigger message a collider sends when the player's vehicle drives into or out of it: the
+	/// vehicle's trigger collider is the one tagged "IWTrigger".
+	/// </summary>
+	private static void Trigger(string path, string message)
+	{
+		GameObject go = Find(path);
+		Collider player = PlayerTrigger();
+		if (go == null || player == null)
+		{
+			Console.WriteLine(go == null ? "no active object '" + path + "'" : "no player vehicle");
+			return;
+		}
+		go.SendMessage(message, player, SendMessageOptions.DontRequireReceiver);
+	}
+
+	private static Collider PlayerTrigger()
+	{
+		foreach (VehicleInputManager vim in UnityEngine.Object.FindObjectsOfType<VehicleInputManager>())
+		{
+			if (!vim.enabled)
+				continue;
+
+			foreach (Collider col in vim.GetComponentsInChildren<Collider>())
+			{
+				if (col.CompareTag("IWTrigger"))
+					return col;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// An active object by its name, its full path, or the end of its path ("Welcome/Start"); of
+	/// several, the first that takes clicks (a button or toggle).
+	/// </summary>
+	public static GameObject Find(string path)
+	{
+		GameObject first = null;
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			string full = PathOf(t);
+			if (full != path && !full.EndsWith("/" + path))
+				continue;
+
+			if (t.GetComponent<UIButton>() != null || t.GetComponent<UIToggle>() != null)
+				return t.gameObject;
+			if (first == null)
+				first = t.gameObject;
+		}
+		return first;
+	}
+
+	public static string PathOf(Transform t)
+	{
+		string path = t.name;
+		for (Transform p = t.parent; p != null; p = p.parent)
+			path = p.name + "/" + path;
+		return path;
+	}
+
+	/// <summary>
+	/// Prints what the screen shows: the scene, the active menu sheet, every visible label and the
+	/// buttons that can be clicked.
+	/// </summary>
+	private static void Show()
+	{
+		Console.WriteLine("[screen] scene " + SceneManager.GetActiveScene().name);
+		MenuGameManager menu = MenuGameManager.Instance;
+		if (menu != null && menu.SheetManager != null && menu.SheetManager.ActiveSheet != null)
+			Console.WriteLine("[screen] sheet " + menu.SheetManager.ActiveSheet.name);
+
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+		{
+			if (!string.IsNullOrEmpty(label.text))
+				Console.WriteLine("[screen] " + PathOf(label.transform) + ": " + label.text.Replace("\n", " | "));
+		}
+
+		List<string> buttons = new List<string>();
+		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
+		{
+			if (button.isEnabled && button.onClick.Count > 0)
+				buttons.Add(button.name);
+		}
+		foreach (UIToggle toggle in UnityEngine.Object.FindObjectsOfType<UIToggle>())
+			buttons.Add(toggle.name + (toggle.value ? "[x]" : "[ ]"));
+		Console.WriteLine("[screen] buttons: " + string.Join(", ", buttons));
+	}
+}
