@@ -16,12 +16,7 @@ public static class Program
 	{
 		UILabel.PrintChanges = true;
 
-		SceneManager.RegisterBuilder("Intro", IntroScene.Build);
-		SceneManager.RegisterBuilder("LevelLoader", LevelLoaderScene.Build);
-		SceneManager.RegisterBuilder("Menu", MenuScene.Build);
-		// "IW_World" (the driving world) is registered here by its own builder when it is written:
-		// SceneManager.RegisterBuilder("IW_World", WorldScene.Build);
-
+		Register();
 		SceneManager.LoadScene("Intro");
 		if (!RunToMainMenu())
 		{
@@ -62,10 +57,22 @@ public static class Program
 	}
 
 	/// <summary>
+	/// One builder per scene the game names.
+	/// </summary>
+	public static void Register()
+	{
+		SceneManager.RegisterBuilder("Intro", IntroScene.Build);
+		SceneManager.RegisterBuilder("LevelLoader", LevelLoaderScene.Build);
+		SceneManager.RegisterBuilder("Menu", MenuScene.Build);
+		// "IW_World" (the driving world) is registered here by its own builder when it is written:
+		// SceneManager.RegisterBuilder("IW_World", WorldScene.Build);
+	}
+
+	/// <summary>
 	/// Runs frames until the welcome sheet is shown and the login answered, then a second more so
 	/// the fade and notifications settle.
 	/// </summary>
-	private static bool RunToMainMenu()
+	public static bool RunToMainMenu()
 	{
 		for (int i = 0; i < MaxStartFrames; i++)
 		{
@@ -88,7 +95,7 @@ public static class Program
 		return menu.SheetManager.ActiveSheet == menu.WelcomeSheet && LocalPlayer.Instance().Online;
 	}
 
-	private static bool Do(string line)
+	public static bool Do(string line)
 	{
 		int space = line.IndexOf(' ');
 		string cmd = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
