@@ -90,7 +90,10 @@ public static class Catalogue
 		Upgrade(go, item + 3, "Sport gearbox", "gearbox", 450 * (id + 1)).Gearbox =
 			Gearbox("Sport", new float[] { -3.5f, 0f, 4.1f, 2.6f, 1.8f, 1.3f, 1.0f, 0.8f }, 4.1f, 0.3f);
 		Upgrade(go, item + 4, "Big tank", "tank", 250 * (id + 1)).FuelTank = 40f;
-		Upgrade(go, item + 5, "Eco kit", "eco", 900 * (id + 1)).Engine = Engine("Eco", -2f, 0f);
+		UpgradeProperties eco = Upgrade(go, item + 5, "Eco kit", "eco", 900 * (id + 1));
+		eco.Engine = Engine("Eco", -2f, 0f);
+		// Also sold in the store, with the 30k funds pack.
+		eco.IAPId = "com.jallerel.eas.30k";
 
 		Wheel(go, 0, "Standard wheels", 0);
 		Wheel(go, item + 11, "Alloy wheels", 350);

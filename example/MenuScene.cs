@@ -225,6 +225,7 @@ public static class MenuScene
 		options.Gearbox = EnumToggles(p, typeof(GearboxType), 6, options.OnGearboxChanged, "Gearbox: ");
 		options.Traffic = SceneKit.Toggle(p, "TrafficOff", options.OnTrafficChanged);
 		Recolourable(options.Traffic.gameObject);
+		SceneKit.Add<LanguageSelection>(SceneKit.Child<UIPopupList>(p, "Language").gameObject);
 		SceneKit.Button(p, "Advanced", options.OnNextButton);
 		SceneKit.Button(p, "Back", options.OnPrevButton);
 

@@ -64,8 +64,7 @@ public static class Program
 		SceneManager.RegisterBuilder("Intro", IntroScene.Build);
 		SceneManager.RegisterBuilder("LevelLoader", LevelLoaderScene.Build);
 		SceneManager.RegisterBuilder("Menu", MenuScene.Build);
-		// "IW_World" (the driving world) is registered here by its own builder when it is written:
-		// SceneManager.RegisterBuilder("IW_World", WorldScene.Build);
+		SceneManager.RegisterBuilder("IW_World", WorldScene.Build);
 	}
 
 	/// <summary>
@@ -111,6 +110,19 @@ public static class Program
 			case "click":
 				Click(arg);
 				break;
+			case "center":
+				Center(arg);
+				break;
+			case "slide":
+				Slide(arg);
+				break;
+			case "select":
+				Select(arg);
+				break;
+			case "press":
+			case "release":
+				Press(arg, cmd == "press");
+				break;
 			case "key":
 				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 				break;
@@ -124,10 +136,25 @@ public static class Program
 				Show();
 				break;
 			default:
-				Console.WriteLine("unknown: " + line + " (click PATH, frames N, key NAME, enter NAME, exit NAME, show, quit)");
+				Console.WriteLine("unknown: " + line + " (click PATH, center PATH, slide PATH VALUE, select PATH ITEM, frames N, press PATH, release PATH, key NAME, enter NAME, exit NAME, show, quit)");
 				break;
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// What NGUI's UICamera does when a finger touches a widget and when it lifts: the OnPress
+	/// message, true then false, as on a pedal held down.
+	/// </summary>
+	private static void Press(string path, bool pressed)
+	{
+		GameObject go = Find(path);
+		if (go == null)
+		{
+			Console.WriteLine("no active object '" + path + "'");
+			return;
+		}
+		go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
 	}
 
 	/// <summary>
@@ -145,6 +172,65 @@ public static class Program
 	}
 
 	/// <summary>
+	/// What a player's drag of a scrolled list does when it lets go: the list ("Vehicles/Panel/Grid")
+	/// centres on the item named by the last part of the path, its object name or the text of its
+	/// label ("Vehicles/Panel/Grid/Rescue Van"), and its UICenterOnChild tells the sheet.
+	/// </summary>
+	private static void Center(string path)
+	{
+		int slash = path.LastIndexOf('/');
+		GameObject list = slash < 0 ? null : Find(path.Substring(0, slash));
+		UICenterOnChild centre = list == null ? null : list.GetComponent<UICenterOnChild>();
+		string item = path.Substring(slash + 1);
+		if (centre != null)
+		{
+			foreach (Transform child in centre.transform)
+			{
+				UILabel label = child.GetComponentInChildren<UILabel>();
+				if (child.name == item || (label != null && label.text == item))
+				{
+					centre.CenterOn(child);
+					return;
+				}
+			}
+		}
+		Console.WriteLine("no list item '" + path + "'");
+	}
+
+	/// <summary>
+	/// A player's drag of a slider to a value from 0 to 1 ("slide Options/Panel/Music 0.8").
+	/// </summary>
+	private static void Slide(string arg)
+	{
+		int space = arg.LastIndexOf(' ');
+		GameObject go = space < 0 ? null : Find(arg.Substring(0, space));
+		UISlider slider = go == null ? null : go.GetComponent<UISlider>();
+		if (slider == null)
+		{
+			Console.WriteLine("no slider '" + arg + "'");
+			return;
+		}
+		slider.value = float.Parse(arg.Substring(space + 1), System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>
+	/// A player's pick of an item in a popup list ("select Options/Panel/Language Chinese").
+	/// </summary>
+	private static void Select(string arg)
+	{
+		int space = arg.LastIndexOf(' ');
+		GameObject go = space < 0 ? null : Find(arg.Substring(0, space));
+		UIPopupList list = go == null ? null : go.GetComponent<UIPopupList>();
+		string item = space < 0 ? null : arg.Substring(space + 1);
+		if (list == null || !list.items.Contains(item))
+		{
+			Console.WriteLine("no popup item '" + arg + "'");
+			return;
+		}
+		list.value = item;
+	}
+
+	/// <summary>
 	/// The trigger message a collider sends when the player's vehicle drives into or out of it: the
 	/// vehicle's trigger collider is the one tagged "IWTrigger".
 	/// </summary>
@@ -158,6 +244,12 @@ public static class Program
 			return;
 		}
 		go.SendMessage(message, player, SendMessageOptions.DontRequireReceiver);
+
+		// The vehicle gets the same touch with the other's collider: a road waypoint tells it where
+		// it is.
+		Collider other = go.GetComponent<Collider>();
+		if (other != null)
+			player.attachedRigidbody.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
 	}
 
 	private static Collider PlayerTrigger()
@@ -226,10 +318,15 @@ public static class Program
 		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
 		{
 			if (button.isEnabled && button.onClick.Count > 0)
-				buttons.Add(button.name);
+				buttons.Add(button.name + (string.IsNullOrEmpty(button.normalSprite) ? "" : "(" + button.normalSprite + ")"));
 		}
 		foreach (UIToggle toggle in UnityEngine.Object.FindObjectsOfType<UIToggle>())
 			buttons.Add(toggle.name + (toggle.value ? "[x]" : "[ ]"));
 		Console.WriteLine("[screen] buttons: " + string.Join(", ", buttons));
+
+		foreach (UIProgressBar bar in UnityEngine.Object.FindObjectsOfType<UIProgressBar>())
+			Console.WriteLine("[screen] " + PathOf(bar.transform) + ": " + bar.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+		foreach (UIPopupList list in UnityEngine.Object.FindObjectsOfType<UIPopupList>())
+			Console.WriteLine("[screen] " + PathOf(list.transform) + ": " + list.value);
 	}
 }

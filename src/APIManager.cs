@@ -231,9 +231,9 @@ public class APIManager : MonoBehaviour {
 					Funds -= v.Price;
 					FundsSpent += v.Price;
 					AchievementManager.Instance.Report("funds_spent", FundsSpent);
-					AchievementManager.Instance.Report("vehicle_count", _vehicles.Count);
 					v.Owned = true;
 					AddLocalVehicle(iid);
+					AchievementManager.Instance.Report("vehicle_count", _vehicles.Count);
 				}
 				else
 				{

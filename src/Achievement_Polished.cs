@@ -7,7 +7,7 @@
 
 public class Achievement_Polished : Achievement
 {
-	public Achievement_Polished() : base("ACHIEVEMENT_ID_POLISHED", new string[] { "wash", "patient_on_board" })
+	public Achievement_Polished() : base("ACHIEVEMENT_ID_POLISHED", new string[] { "washed", "patient_on_board" })
 	{
 		_completed = IsAchievementUnlocked();
 	}
@@ -22,7 +22,7 @@ public class Achievement_Polished : Achievement
 				_patient = (bool)args;
 			}
 			
-			if(key == "wash" && _patient)
+			if(key == "washed" && _patient)
 			{				
 				_completed = true;
 				UnlockAchievement();

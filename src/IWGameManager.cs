@@ -953,7 +953,7 @@ public class IWGameManager : CarGameManager
         _vim = _localVehicle.GetComponent<VehicleInputManager>();
 
         GameMenuHelper.Instance.CameraName.text = string.Format("{0}", _local.DriveCam + 1);
-        PlayerInput active_input = PlayerInput[(int)_local.InputMode];
+        PlayerInput active_input = _gamepadInput ? _gamepadInput : PlayerInput[(int)_local.InputMode];
         GearboxType gearbox = _local.Gearbox;
 
         if (!_local.RealGameplay)
@@ -1199,8 +1199,9 @@ public class IWGameManager : CarGameManager
         {
             IWManager.IWRouteData r = _iw.FindRouteToCell(pod.X, pod.Y, (IWDirection)pod.AccessFrom, tw, IWDestinationType.IWDestination1, false);
 
-            // When no route is found, path is null and the patient is left out of the GPS list.
-            if (r.path != null)
+            // No route (the patient's own cell gives none, an unreachable one an empty path) leaves
+            // the patient out of the GPS list.
+            if (r != null && r.path.Count > 0)
             {
                 pod.LastGPSDistance = r.path.Count - 1;
                 emergencies.Add(pod);
@@ -1215,7 +1216,7 @@ public class IWGameManager : CarGameManager
             {
                 IWManager.IWRouteData r = _iw.FindRouteToCell(pod.X, pod.Y, (IWDirection)pod.AccessFrom, tw, IWDestinationType.IWDestination1, false);
 
-                if (r.path != null)
+                if (r != null && r.path.Count > 0)
                 {
                     pod.LastGPSDistance = r.path.Count - 1;
                     emergencies.Add(pod);
@@ -1250,7 +1251,7 @@ public class IWGameManager : CarGameManager
         IWManager.IWRouteData rd = _iw.FindRouteToCell(pod.X, pod.Y, (IWDirection)pod.AccessFrom, IWPlayer.Instance.Waypoint, IWDestinationType.IWDestination1, true);
 
 
-        if (rd != null && rd.path != null)
+        if (rd != null && rd.path.Count > 0)
         {
             pod.LastGPSDistance = rd.path.Count - 1;
             // set life support to max simulation length
@@ -1981,7 +1982,7 @@ public class IWGameManager : CarGameManager
                 {
                     IWManager.IWRouteData rd = _iw.FindRouteToCell(newpod.X, newpod.Y, (IWDirection)newpod.AccessFrom, IWPlayer.Instance.Waypoint, IWDestinationType.IWDestination1, false);
 
-                    if (rd.path != null)
+                    if (rd != null && rd.path.Count > 0)
                         newpod.LastGPSDistance = rd.path.Count - 1;
                 }
 

@@ -519,6 +519,7 @@ public class MenuGameManager : MonoBehaviour
     {
       _offerTimer = vp_Timer.In(Random.Range(20f, 40f), OnOfferTimer);
       _currentOffer.gameObject.SetActive(false);
+      _currentOffer = null;
     }
     else
     {

@@ -21,6 +21,8 @@ public class SimpleGPSUI : MonoBehaviour
 	public void Show(PatientObjectData[] patients, int newItems)
 	{
 		_done = false;
+		// Shown first, so that the new items are active when their labels are looked up.
+		gameObject.SetActive(true);
 
 		// DestroyImmediate so the grid lays out only the new items.
 		foreach (Transform child in Grid.GetChildList())
@@ -38,8 +40,6 @@ public class SimpleGPSUI : MonoBehaviour
 
 		NewItems.text = newItems.ToString();
 		NewItems.gameObject.SetActive(newItems > 0);
-
-		gameObject.SetActive(true);
 
 		TweenAlpha tween = GetComponent<TweenAlpha>();
 		// Drops a pending deactivate from an earlier Hide.

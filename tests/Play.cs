@@ -27,8 +27,12 @@ public static class Play
 	public static void Restart()
 	{
 		EngineLoop.Reset();
-		// The one plain (non-component) singleton lives as long as the process does.
+		// The game's static state lives as long as the process does; a new start begins without it.
 		typeof(LocalPlayer).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(IAPManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(AchievementManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Globals.BillerReady = false;
+		WelcomeSheet.gbFirstTime = true;
 		if (!_registered)
 		{
 			Program.Register();
