@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine): physics queries and bodies as plain data holders; there is no physics world, so rays hit nothing.
+// Stand-in for the Unity engine (UnityEngine): physics queries and bodies as plain data holders; there is no simulation, and rays hit the colliders' bounding boxes.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public enum ForceMode
@@ -12,6 +14,7 @@ namespace UnityEngine
 		public Vector3 point;
 		public Vector3 normal;
 		public Collider collider;
+		public float distance;
 	}
 
 	public struct LayerMask
@@ -25,18 +28,65 @@ namespace UnityEngine
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
-			hitInfo = default(RaycastHit);
-			return false;
+			RaycastHit[] hits = Cast(origin, direction, maxDistance, layerMask);
+			hitInfo = hits.Length > 0 ? hits[0] : default(RaycastHit);
+			return hits.Length > 0;
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
 		{
-			return false;
+			return Cast(origin, direction, maxDistance, layerMask).Length > 0;
 		}
 
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction)
 		{
-			return new RaycastHit[0];
+			return Cast(origin, direction, float.PositiveInfinity, ~0);
+		}
+
+		/// <summary>The enabled colliders on the mask's layers whose bounding box the ray enters within maxDistance, nearest first.</summary>
+		private static RaycastHit[] Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+		{
+			List<RaycastHit> hits = new List<RaycastHit>();
+			Vector3 dir = direction.normalized;
+			float[] o = { origin.x, origin.y, origin.z };
+			float[] d = { dir.x, dir.y, dir.z };
+			foreach(Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if(!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0)
+					continue;
+				Bounds b = c.bounds;
+				Vector3 min = b.center - b.size * 0.5f;
+				Vector3 max = b.center + b.size * 0.5f;
+				float[] lo = { min.x, min.y, min.z };
+				float[] hi = { max.x, max.y, max.z };
+				float near = 0f, far = maxDistance;
+				int axis = -1;
+				for(int i = 0; i < 3 && near <= far; i++)
+				{
+					if(Mathf.Abs(d[i]) < 1e-6f)
+					{
+						if(o[i] < lo[i] || o[i] > hi[i])
+							far = -1f;
+						continue;
+					}
+					float t1 = (lo[i] - o[i]) / d[i];
+					float t2 = (hi[i] - o[i]) / d[i];
+					if(Mathf.Min(t1, t2) > near)
+					{
+						near = Mathf.Min(t1, t2);
+						axis = i;
+					}
+					far = Mathf.Min(far, Mathf.Max(t1, t2));
+				}
+				if(near > far)
+					continue;
+				float[] n = { 0f, 0f, 0f };
+				if(axis >= 0)
+					n[axis] = d[axis] > 0f ? -1f : 1f;
+				hits.Add(new RaycastHit { point = origin + dir * near, normal = new Vector3(n[0], n[1], n[2]), collider = c, distance = near });
+			}
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+			return hits.ToArray();
 		}
 
 		/// <summary>Nothing collides here, so there is nothing to ignore.</summary>
