@@ -384,7 +384,7 @@ public static class MenuScene
 		MessageUI box = Dialog<MessageUI>(parent, "MessageBox");
 		box.Title = SceneKit.Label(box.gameObject, "Title");
 		box.Message = SceneKit.Label(box.gameObject, "Message");
-		box.OkLabel = SceneKit.Button(box.gameObject, "Ok", box.OnOk, "OK").GetComponentInChildren<UILabel>();
+		box.OkLabel = SceneKit.Button(box.gameObject, "Ok", box.OnOk, "OK").GetComponentInChildren<UILabel>(true);
 		return box;
 	}
 
@@ -395,7 +395,7 @@ public static class MenuScene
 		dialog.Price = SceneKit.Label(dialog.gameObject, "Price");
 		dialog.Tank = Slider(dialog.gameObject, "Tank", dialog.OnFuelAmountChanged);
 		SceneKit.Button(dialog.gameObject, "BuyMoney", dialog.OnBuyMoney, "Buy");
-		dialog.PayAdsLbl = SceneKit.Button(dialog.gameObject, "BuyAds", dialog.SetAdsValues, "Ad").GetComponentInChildren<UILabel>();
+		dialog.PayAdsLbl = SceneKit.Button(dialog.gameObject, "BuyAds", dialog.SetAdsValues, "Ad").GetComponentInChildren<UILabel>(true);
 		SceneKit.Button(dialog.gameObject, "Cancel", dialog.OnBuyCancel);
 		return dialog;
 	}

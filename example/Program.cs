@@ -126,6 +126,10 @@ public static class Program
 			case "key":
 				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 				break;
+			case "tilt":
+				// The device tilted sideways (-1 to 1), as the tilt steering reads it.
+				Input.SetAcceleration(new Vector3(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture), 0f, 0f));
+				break;
 			case "enter":
 				Trigger(arg, "OnTriggerEnter");
 				break;
@@ -136,7 +140,7 @@ public static class Program
 				Show();
 				break;
 			default:
-				Console.WriteLine("unknown: " + line + " (click PATH, center PATH, slide PATH VALUE, select PATH ITEM, frames N, press PATH, release PATH, key NAME, enter NAME, exit NAME, show, quit)");
+				Console.WriteLine("unknown: " + line + " (click PATH, center PATH, slide PATH VALUE, select PATH ITEM, frames N, press PATH, release PATH, key NAME, tilt X, enter NAME, exit NAME, show, quit)");
 				break;
 		}
 		return true;
@@ -289,6 +293,48 @@ public static class Program
 		return first;
 	}
 
+	/// <summary>
+	/// The street around the vehicle: the sky and the weather, the traffic cars, the pedestrians
+	/// and the minimap while it is shown.
+	/// </summary>
+	private static void ShowStreet()
+	{
+		IWClimate climate = IWClimate.Instance;
+		if (climate == null)
+			return;
+
+		ParticleSystem snow = IWEffectManager.Instance.Effects[0].GetComponent<ParticleSystem>();
+		ParticleSystem rain = IWEffectManager.Instance.Effects[1].GetComponent<ParticleSystem>();
+		Console.WriteLine("[screen] sky: " + (climate.Night ? "night" : "day") + ", sun " + Round(climate.SunLight.enabled ? climate.SunLight.intensity : 0f)
+			+ ", fog from " + Mathf.RoundToInt(RenderSettings.fogStartDistance) + " m, " + (snow.isPlaying ? "snowing" : rain.isPlaying ? "raining" : "dry"));
+		foreach (IWStreetLight light in UnityEngine.Object.FindObjectsOfType<IWStreetLight>())
+			Console.WriteLine("[screen] street light in " + light.transform.parent.name + ": " + (light.GetComponentInChildren<Light>().enabled ? "on" : "off"));
+		foreach (TrafficLogic car in UnityEngine.Object.FindObjectsOfType<TrafficLogic>())
+			Console.WriteLine("[screen] " + car.name + " at " + Ground(car.transform.position) + ", " + Mathf.RoundToInt(car.Speed) + " km/h");
+		foreach (SimpleTraffic car in UnityEngine.Object.FindObjectsOfType<SimpleTraffic>())
+			Console.WriteLine("[screen] " + car.name + " at " + Ground(car.transform.position));
+		foreach (IWNPCMovement walker in UnityEngine.Object.FindObjectsOfType<IWNPCMovement>())
+			Console.WriteLine("[screen] pedestrian in " + walker.transform.parent.name + " at " + Ground(walker.transform.position) + (walker.Animator.GetBool("Wave") ? ", waving" : ""));
+		foreach (NPCAgent visitor in UnityEngine.Object.FindObjectsOfType<NPCAgent>())
+			Console.WriteLine("[screen] " + visitor.name + (visitor.Target != null ? " heading for the " + visitor.Target.name : " waiting"));
+		IWMinimap map = IWMinimap.Instance;
+		if (map != null && map.IsVisible())
+		{
+			Vector3 tile = map.MinimapParent.GetChild(0).localPosition;
+			Console.WriteLine("[screen] minimap: " + map.MinimapParent.childCount + " tiles, the first at (" + Mathf.RoundToInt(tile.x) + ", " + Mathf.RoundToInt(tile.y) + "), turned " + Mathf.RoundToInt(map.MinimapParent.localEulerAngles.z));
+		}
+	}
+
+	private static string Ground(Vector3 p)
+	{
+		return "(" + Mathf.RoundToInt(p.x) + ", " + Mathf.RoundToInt(p.z) + ")";
+	}
+
+	private static string Round(float f)
+	{
+		return f.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+	}
+
 	public static string PathOf(Transform t)
 	{
 		string path = t.name;
@@ -307,6 +353,25 @@ public static class Program
 		MenuGameManager menu = MenuGameManager.Instance;
 		if (menu != null && menu.SheetManager != null && menu.SheetManager.ActiveSheet != null)
 			Console.WriteLine("[screen] sheet " + menu.SheetManager.ActiveSheet.name);
+
+		// In the world: the light of the time of day, the fuel gauge, the depot's workshop while the
+		// vehicle is inside.
+		if (IWClimate.Instance != null)
+			Console.WriteLine("[screen] time of day " + IWClimate.Instance.TimeOfDay.ToString("0.000", System.Globalization.CultureInfo.InvariantCulture));
+		if (GameMenuHelper.Instance != null && GameMenuHelper.Instance.Fuel.gameObject.activeInHierarchy)
+			Console.WriteLine("[screen] fuel gauge " + GameMenuHelper.Instance.Fuel.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+		foreach (IWDepot depot in UnityEngine.Object.FindObjectsOfType<IWDepot>())
+		{
+			List<string> parts = new List<string>();
+			foreach (Transform part in depot.DepConf.transform)
+			{
+				if (part.gameObject.activeSelf && part.GetComponent<AudioSource>() == null)
+					parts.Add(part.name);
+			}
+			if (depot.InternalObjects[0].activeSelf)
+				Console.WriteLine("[screen] depot interior, workshop: " + (parts.Count > 0 ? string.Join(", ", parts) : "empty"));
+		}
+		ShowStreet();
 
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{

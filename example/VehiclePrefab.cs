@@ -30,7 +30,7 @@ public static class VehiclePrefab
 		GameObject interior = SceneKit.Child(root, "Interior");
 		vim.InteriorObjects = new GameObject[] { interior };
 		vim.DoorHinges = new HingeJoint[] { SceneKit.Child<HingeJoint>(root, "DoorLeft"), SceneKit.Child<HingeJoint>(root, "DoorRight") };
-		vim.Patient = SceneKit.Child(interior, "Patient", false);
+		vim.Patient = SceneKit.Child(root, "Patient", false);
 		SceneKit.Add<Animator>(vim.Patient);
 		SceneKit.Add<SkinnedMeshRenderer>(vim.Patient);
 		GameObject kit = SceneKit.Child(interior, "Stretcher");

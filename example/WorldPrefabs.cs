@@ -5,7 +5,9 @@ using UnityEngine;
 /// The world's prefabs on the shelf: the map's cells (a road cell for each set of open sides, the
 /// hospital cell and the fuel station cell), each with its ground on the layer the game's rays look
 /// for, its traffic lanes and a destination; the assets the map places (hospital, fuel station, toll
-/// gate, car wash, depot, patient); the turn arrows; and the driving parts of a vehicle.
+/// gate, car wash, depot, patient, street light, sign, weather zones, house); the turn arrows; the
+/// pedestrian and its walk's target; the driving parts of a vehicle; and, for the scene, the
+/// traffic cars and a visitor.
 /// </summary>
 public static class WorldPrefabs
 {
@@ -24,6 +26,9 @@ public static class WorldPrefabs
 	private static GameObject[] _cells;
 	private static GameObject[] _assets;
 	private static GameObject[] _arrows;
+	private static GameObject _pedestrianTarget;
+	private static GameObject _pedestrian;
+	private static readonly Material LampGlass = new Material();
 
 	public static GameObject[] Cells
 	{
@@ -44,14 +49,15 @@ public static class WorldPrefabs
 	}
 
 	/// <summary>
-	/// Asset prefab ids: 1 hospital, 2 fuel station, 3 toll gate, 4 car wash, 5 depot, 6 patient.
+	/// Asset prefab ids: 1 hospital, 2 fuel station, 3 toll gate, 4 car wash, 5 depot, 6 patient,
+	/// 11 street light, 12 sign, 13 rain zone, 14 snow zone, 15 house (the fire asset).
 	/// </summary>
 	public static GameObject[] Assets
 	{
 		get
 		{
 			if (_assets == null || _assets[0] == null)
-				_assets = new GameObject[] { Hospital(), Asset<IWFuelStation>("Fuel station", 2).gameObject, TollGate(), Asset<IWCarWash>("Car wash", 4).gameObject, Depot(), Patient() };
+				_assets = new GameObject[] { Hospital(), Asset<IWFuelStation>("Fuel station", 2).gameObject, TollGate(), Asset<IWCarWash>("Car wash", 4).gameObject, Depot(), Patient(), StreetLight(), Sign(), Weather("Rain zone", 13), Weather("Snow zone", 14), Fire() };
 			return _assets;
 		}
 	}
@@ -67,6 +73,62 @@ public static class WorldPrefabs
 				_arrows = new GameObject[] { SceneKit.Prefab("Arrow left"), SceneKit.Prefab("Arrow right"), SceneKit.Prefab("Arrow straight") };
 			return _arrows;
 		}
+	}
+
+	/// <summary>
+	/// A point of a pedestrians' walk; a marker seen only in the editor.
+	/// </summary>
+	public static GameObject PedestrianTarget
+	{
+		get
+		{
+			if (_pedestrianTarget == null)
+			{
+				_pedestrianTarget = SceneKit.Prefab("Pedestrian target");
+				SceneKit.Add<MeshRenderer>(_pedestrianTarget);
+				SceneKit.Add<IWNPCTarget>(_pedestrianTarget);
+				SceneKit.Fill(_pedestrianTarget);
+			}
+			return _pedestrianTarget;
+		}
+	}
+
+	/// <summary>
+	/// A pedestrian: walks by the locomotion animator, waves at the camera when it stands, is hit
+	/// through its trigger and falls as a ragdoll of its skeleton.
+	/// </summary>
+	public static GameObject Pedestrian
+	{
+		get
+		{
+			if (_pedestrian == null)
+			{
+				_pedestrian = SceneKit.Prefab("Pedestrian");
+				SceneKit.Add<Animator>(_pedestrian);
+				SceneKit.Add<CharacterController>(_pedestrian);
+				IWNPCMovement npc = SceneKit.Add<IWNPCMovement>(_pedestrian);
+				npc.Visible = true;
+				npc.Wave = true;
+				npc.HitTrigger = Trigger(SceneKit.Child(_pedestrian, "HitTrigger"), new Vector3(1f, 2f, 1f));
+				SceneKit.Child<SkinnedMeshRenderer>(_pedestrian, "Body");
+				Skeleton(_pedestrian);
+				SceneKit.Fill(_pedestrian);
+			}
+			return _pedestrian;
+		}
+	}
+
+	/// <summary>
+	/// A character's skeleton with a bone the ragdoll moves, and the helper that switches it.
+	/// </summary>
+	private static void Skeleton(GameObject character)
+	{
+		GameObject skeleton = SceneKit.Child(character, "Skeleton");
+		skeleton.tag = "Skeleton";
+		GameObject bone = SceneKit.Child(skeleton, "Spine");
+		SceneKit.Add<Rigidbody>(bone).isKinematic = true;
+		SceneKit.Add<BoxCollider>(bone).enabled = false;
+		SceneKit.Add<RagdollHelper>(character).SkeletonRoot = skeleton;
 	}
 
 	/// <summary>
@@ -257,6 +319,32 @@ public static class WorldPrefabs
 	}
 
 	/// <summary>
+	/// A visitor in the scene, by the hospital where the world starts, who walks between two spots
+	/// on the navigation mesh, dressed from the skins and clothes of its (idle) pedestrian script.
+	/// </summary>
+	public static void Visitor(GameObject world)
+	{
+		GameObject go = SceneKit.Child(world, "Visitor");
+		go.transform.localPosition = new Vector3(12f, 0f, 12f);
+		SceneKit.Add<Animator>(go);
+		SceneKit.Add<UnityEngine.AI.NavMeshAgent>(go);
+		NPCMovement looks = SceneKit.Add<NPCMovement>(go);
+		looks.enabled = false;
+		looks.Skins = new Material[] { new Material() };
+		looks.Clothes = new Material[] { new Material() };
+		SceneKit.Child<SkinnedMeshRenderer>(go, "Body").sharedMaterials = new Material[] { new Material(), new Material() };
+		Skeleton(go);
+		SceneKit.Add<NPCAgent>(go).Destinations = new Transform[] { Spot(world, "Bench", new Vector3(12f, 0f, 12f)), Spot(world, "Kiosk", new Vector3(12f, 0f, 24f)) };
+	}
+
+	private static Transform Spot(GameObject parent, string name, Vector3 position)
+	{
+		NPCAgentTarget spot = SceneKit.Child<NPCAgentTarget>(parent, name);
+		spot.transform.localPosition = position;
+		return spot.transform;
+	}
+
+	/// <summary>
 	/// The particle marker of a site, hidden by render mode and mesh.
 	/// </summary>
 	private static GameObject Marker(GameObject parent)
@@ -331,5 +419,115 @@ public static class WorldPrefabs
 		colors.Skins = new Material[] { new Material() };
 		patient.ColorData = colors;
 		return go;
+	}
+
+	/// <summary>
+	/// A street light, shown within medium distance; its lamp is lit at night and its glass is the
+	/// material the climate swaps at night.
+	/// </summary>
+	private static GameObject StreetLight()
+	{
+		IWStreetLight light = SceneKit.Add<IWStreetLight>(SceneKit.Prefab("Street light"));
+		light.PrefabId = 11;
+		light.DrawDistance = IWDrawDistance.Medium;
+		SceneKit.Child<Light>(light.gameObject, "Lamp");
+		SceneKit.Child<MeshRenderer>(light.gameObject, "Glass").sharedMaterials = new Material[] { LampGlass };
+		return light.gameObject;
+	}
+
+	/// <summary>
+	/// The climate's night materials: the street lamps' glass glows.
+	/// </summary>
+	public static MaterialMap[] NightMaterials
+	{
+		get
+		{
+			MaterialMap glass = new MaterialMap();
+			glass.Target = LampGlass;
+			glass.Active = new Material();
+			glass.Active.color = Color.yellow;
+			glass.Inactive = new Material();
+			glass.Inactive.color = Color.black;
+			return new MaterialMap[] { glass };
+		}
+	}
+
+	/// <summary>
+	/// A sign board whose text the map gives; the text manager renders it onto the board.
+	/// </summary>
+	private static GameObject Sign()
+	{
+		IWText sign = SceneKit.Add<IWText>(SceneKit.Prefab("Sign"));
+		sign.PrefabId = 12;
+		SceneKit.Add<MeshRenderer>(sign.gameObject);
+		sign.BaseMaterial = new Material();
+		return sign.gameObject;
+	}
+
+	/// <summary>
+	/// Where the weather changes: driving in sets rain or snow (the map says which) outdoors.
+	/// </summary>
+	private static GameObject Weather(string name, int id)
+	{
+		return Asset<IWEffectTrigger>(name, id).gameObject;
+	}
+
+	/// <summary>
+	/// A house that can burn: its plain model, a small fire (one blaze) and a big one (two), each
+	/// blaze with its flames and the collider its water hits, the hose with its water jet, the
+	/// steam and the trigger at the fire.
+	/// </summary>
+	private static GameObject Fire()
+	{
+		IWFire fire = SceneKit.Add<IWFire>(SceneKit.Prefab("House"));
+		fire.PrefabId = 15;
+		fire.DefaultObject = SceneKit.Child(fire.gameObject, "Model");
+		fire.Steam = SceneKit.Child<ParticleSystem>(fire.gameObject, "Steam");
+		fire.Hose = SceneKit.Child(fire.gameObject, "Hose", false);
+		SceneKit.Add<UnityStandardAssets.Effects.Hose>(fire.Hose);
+		SceneKit.Add<ParticleSystem>(fire.Hose);
+		Trigger(SceneKit.Child(fire.gameObject, "FireTrigger"), new Vector3(20f, 4f, 20f)).gameObject.AddComponent<FireTriggerHelper>();
+		fire.Lods = new IWFire.FireLod[] { FireLod(fire, "Small fire", 1), FireLod(fire, "Big fire", 2) };
+		SceneKit.Fill(fire.gameObject);
+		return fire.gameObject;
+	}
+
+	private static IWFire.FireLod FireLod(IWFire fire, string name, int blazes)
+	{
+		IWFire.FireLod lod = new IWFire.FireLod();
+		lod.LodObject = SceneKit.Child(fire.gameObject, name, false);
+		lod.Fires = new IWFire.Fire[blazes];
+		for (int i = 0; i < blazes; i++)
+		{
+			IWFire.Fire blaze = new IWFire.Fire();
+			blaze.MinHealth = 80f;
+			blaze.MaxHealth = 120f;
+			GameObject flames = SceneKit.Child(lod.LodObject, "Flames " + i);
+			SceneKit.Add<ParticleSystemRenderer>(flames);
+			blaze.Particles = new ParticleSystem[] { SceneKit.Add<ParticleSystem>(flames) };
+			blaze.FireCollider = SceneKit.Child<WaterParticles>(flames, "Collider");
+			SceneKit.Add<AudioSource>(blaze.FireCollider.gameObject);
+			lod.Fires[i] = blaze;
+		}
+		return lod;
+	}
+
+	/// <summary>
+	/// The traffic's cars, kept in the scene under the traffic system, which pools them: one that
+	/// drives the lanes with TrafficLogic and a plain SimpleTraffic one that toll gates open for.
+	/// </summary>
+	public static GameObject[] TrafficCars(GameObject traffic)
+	{
+		return new GameObject[] { Car<TrafficLogic>(traffic, "Traffic car").gameObject, Car<SimpleTraffic>(traffic, "Traffic van").gameObject };
+	}
+
+	private static T Car<T>(GameObject traffic, string name) where T : Component
+	{
+		GameObject car = SceneKit.Child(traffic, name);
+		SceneKit.Add<Rigidbody>(car);
+		BoxCollider body = SceneKit.Add<BoxCollider>(car);
+		body.center = new Vector3(0f, 0.75f, 0f);
+		body.size = new Vector3(2f, 1.5f, 4f);
+		return SceneKit.Add<T>(car);
 	}
 }

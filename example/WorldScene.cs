@@ -3,9 +3,10 @@ using UnityEngine;
 
 /// <summary>
 /// Scene "IW_World": the main camera with its rigs, the sun, the tile world (IWManager with the
-/// map's cell and asset prefabs), the climate with its weather effects, traffic, the minimap, the
+/// map's cell, asset and pedestrian prefabs, a visitor and the signs' text renderer), the climate
+/// with its weather effects and night materials, traffic with its cars, the minimap, the
 /// `_GameManager_` (IWGameManager) and the UI: the HUD of GameMenuHelper with its dialogs, the
-/// driving controls, the overlay, the message box and the notification line.
+/// driving controls, the overlay, the message box, the notification line and the fire panel.
 /// </summary>
 public static class WorldScene
 {
@@ -31,6 +32,10 @@ public static class WorldScene
 		iw.CellPrefabs = WorldPrefabs.Cells;
 		iw.Assets = WorldPrefabs.Assets;
 		iw.DirectionPrefabs = WorldPrefabs.Arrows;
+		iw.NPCWaypoint = WorldPrefabs.PedestrianTarget;
+		iw.NPCPrefabs = new GameObject[] { WorldPrefabs.Pedestrian };
+		WorldPrefabs.Visitor(worldRoot);
+		SignText(worldRoot);
 		iw.LevelMaterials = new IWLevelMaterial[0];
 
 		GameObject climateRoot = SceneKit.Root("Climate");
@@ -40,11 +45,14 @@ public static class WorldScene
 		climate.DayClimate = new IWClimateData[] { Climate("Night", 0f, 0.1f), Climate("Noon", 0.5f, 1f) };
 		climate.RainData = Climate("Rain", 0.5f, 0.6f);
 		climate.SnowData = Climate("Snow", 0.5f, 0.7f);
+		climate.NightMatMaps = WorldPrefabs.NightMaterials;
 		IWEffectManager effects = SceneKit.Add<IWEffectManager>(climateRoot);
 		effects.Effects = new GameObject[] { SceneKit.Child<ParticleSystem>(climateRoot, "Snow").gameObject, SceneKit.Child<ParticleSystem>(climateRoot, "Rain").gameObject };
 
 		GameObject trafficRoot = SceneKit.Root("Traffic");
-		SceneKit.Add<TrafficSystem>(trafficRoot);
+		TrafficSystem traffic = SceneKit.Add<TrafficSystem>(trafficRoot);
+		traffic.Ground.value = 1 << WorldPrefabs.GroundLayer;
+		traffic.Vehicles = WorldPrefabs.TrafficCars(trafficRoot);
 
 		GameObject gmRoot = SceneKit.Root("_GameManager_");
 		IWGameManager gm = SceneKit.Add<IWGameManager>(gmRoot);
@@ -62,6 +70,7 @@ public static class WorldScene
 		gm.Notification.Label.gameObject.SetActive(false);
 		SceneKit.Child<MessageManager>(ui, "Messages").Message = MessageBox(ui);
 		Minimap(ui, sun);
+		FireUi(ui);
 
 		OverlayManager overlay = SceneKit.Child<OverlayManager>(ui, "Overlay");
 		SceneKit.Add<UISprite>(overlay.gameObject);
@@ -82,8 +91,9 @@ public static class WorldScene
 		c.AmbientColor = new Color(sun, sun, sun, 1f);
 		c.SkyColor = c.AmbientColor;
 		c.FogColor = Color.white;
-		c.FogStart = 100f;
-		c.FogEnd = 250f;
+		// The darker the sky, the closer the fog.
+		c.FogStart = 100f * sun;
+		c.FogEnd = 150f + 100f * sun;
 		c.CameraFarClip = 260f;
 		return c;
 	}
@@ -238,6 +248,32 @@ public static class WorldScene
 		map.MinimapPanel = SceneKit.Child<UIPanel>(map.gameObject, "MapPanel");
 		map.MinimapParent = SceneKit.Child(map.MinimapPanel.gameObject, "Tiles").transform;
 		map.MinimapArrow = SceneKit.Child(map.gameObject, "PlayerArrow");
+	}
+
+	/// <summary>
+	/// What renders the signs' texts: a camera that sees only the label it writes each text on.
+	/// </summary>
+	private static void SignText(GameObject world)
+	{
+		IWTextManager text = SceneKit.Child<IWTextManager>(world, "Sign text");
+		text.TextCamera = SceneKit.Child<Camera>(text.gameObject, "TextCamera");
+		text.TextLabel = SceneKit.Label(text.gameObject, "TextLabel");
+	}
+
+	/// <summary>
+	/// The fire panel, hidden: the hose's joystick knob and water button, the progress and a health
+	/// text following each blaze of a fire.
+	/// </summary>
+	private static void FireUi(GameObject ui)
+	{
+		FireUI fire = SceneKit.Child<FireUI>(ui, "FireUI", false);
+		GameObject joystick = SceneKit.Child(fire.gameObject, "Joystick");
+		SceneKit.Add<UIWidget>(joystick).width = 200;
+		fire.JoyKnob = SceneKit.Child<UISprite>(joystick, "Knob").gameObject;
+		fire.WaterBtn = SceneKit.Button(fire.gameObject, "Water", null).gameObject;
+		fire.ProgressLbl = SceneKit.Label(fire.gameObject, "Progress");
+		fire.HealthTarget = new UIFollowTarget[] { SceneKit.Child<UIFollowTarget>(fire.gameObject, "Health 0"), SceneKit.Child<UIFollowTarget>(fire.gameObject, "Health 1") };
+		fire.HealthText = new HUDText[] { SceneKit.Add<HUDText>(fire.HealthTarget[0].gameObject), SceneKit.Add<HUDText>(fire.HealthTarget[1].gameObject) };
 	}
 
 	/// <summary>

@@ -424,6 +424,8 @@ public class IWClimate : MonoBehaviour {
 				this._rainTransition = Time.time;
 				this._transitionData.Set(_current);
 			}
+			// SetClimate drives only the current weather's particles, so the old ones stop here.
+			this.Effects[this._issnow ? 0 : 1].Stop();
 			this._issnow = snow;
 			this._activeWeatherData = this._issnow ? this.SnowData : this.RainData;
 			this.SetSnowWeather(this._issnow);

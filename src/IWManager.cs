@@ -813,7 +813,9 @@ public class IWManager : MonoBehaviour
 
 	public void ReleaseNPC(IWNPCMovement t)
 	{
+		// A pooled pedestrian drops its walk, or it would head back there from its next slot.
 		t.PrevTarget = null;
+		t.SetTarget(null);
 		_npcCache.Add(t);
 		t.Transf.parent = null;
 		t.gameObject.SetActive(false);
@@ -925,7 +927,7 @@ public class IWManager : MonoBehaviour
 		if (cell.Pedestrians) {
 			foreach (IWNPCTarget trgt in cell.NPCTargets) {
 				trgt.Transf.parent = null;
-				_npcTargetCache.Add(trgt);
+				ReleaseNPCTarget(trgt);
 			}
 			cell.NPCTargets.Clear();
 			cell.Pedestrians = false;

@@ -70,6 +70,7 @@ public class NPCAgent : MonoBehaviour
 	public void Initialize()
 	{
 		_initialized = true;
+		StartNavigation();
 	}
 
 	void Update()

@@ -351,7 +351,7 @@ public class NPCMovement : MonoBehaviour
 				_loco.Do(0.0f, 0.0f);
 			}
 
-			if(Wave && !_waving)
+			if(Wave && !_waving && !_waveTimer)
 			{
 				// If the npc is close to the player then wave at them
 				if(Camera.main)

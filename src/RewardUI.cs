@@ -88,10 +88,11 @@ public class RewardUI : MonoBehaviour
 		else
 			NextLbl.text = string.Empty;
 
+		// Active first: the button is found only on an active object.
+		gameObject.SetActive(true);
+
 		AdLbl.text = ads ? "Watch video for $" + adValue.ToString() + " more!" : "Bonus video not available!";
 		AdLbl.GetComponentInParent<UIButton>().isEnabled = ads;
-
-		gameObject.SetActive(true);
 
 		TweenAlpha tween = GetComponent<TweenAlpha>();
 		// Drops a pending deactivate from an earlier Hide.

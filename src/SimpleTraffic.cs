@@ -46,7 +46,9 @@ public class SimpleTraffic : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Drives on; a car just placed on a waypoint starts from that waypoint.
+	/// Drives on; a car just placed on a waypoint starts from that waypoint (of the lane it faces
+	/// along, where lanes meet). The traffic system calls this before it activates the car, so
+	/// Awake may not have run yet.
 	/// </summary>
 	public void Resume()
 	{
@@ -56,7 +58,7 @@ public class SimpleTraffic : MonoBehaviour
 		{
 			foreach (TrafficWaypoint wp in FindObjectsOfType<TrafficWaypoint>())
 			{
-				if ((wp.Transf.position - _transf.position).sqrMagnitude < 1f)
+				if ((wp.Transf.position - transform.position).sqrMagnitude < 1f && Vector3.Dot(wp.Transf.forward, transform.forward) > 0f)
 				{
 					_next = wp;
 					break;

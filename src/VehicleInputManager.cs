@@ -614,7 +614,7 @@ public class VehicleInputManager : CarController
 
         if(tank)
         {
-            tank.tankCapacity = vp.Tank;
+            tank.tankCapacity = vp.GetTankCapacity();
             tank.currentFuel = vp.Fuel;
         }
 

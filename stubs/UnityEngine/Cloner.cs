@@ -201,6 +201,11 @@ namespace UnityEngine
 				}
 				return copy;
 			}
+			// NGUI's list is not serialized: each copy starts with the empty list its constructor makes.
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(BetterList<>))
+			{
+				return Activator.CreateInstance(type);
+			}
 			IDictionary dict = value as IDictionary;
 			if (dict != null && type.GetConstructor(Type.EmptyTypes) != null)
 			{

@@ -67,11 +67,29 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>No particles fly here, so none collides: the list is emptied and 0 returned.</summary>
+		private GameObject _hitObject;
+		private readonly List<ParticleCollisionEvent> _hits = new List<ParticleCollisionEvent>();
+
+		/// <summary>The hits of the last Collide on the given object; none on any other.</summary>
 		public int GetCollisionEvents(GameObject go, List<ParticleCollisionEvent> collisionEvents)
 		{
 			collisionEvents.Clear();
-			return 0;
+			if(go == _hitObject)
+				collisionEvents.AddRange(_hits);
+			return collisionEvents.Count;
+		}
+
+		/// <summary>
+		/// The stand-in's own, for the world's part (no particles fly here): particles of this system
+		/// hit the object at the given points, and it gets OnParticleCollision as from the physics.
+		/// </summary>
+		public void Collide(GameObject go, params Vector3[] points)
+		{
+			_hitObject = go;
+			_hits.Clear();
+			foreach(Vector3 p in points)
+				_hits.Add(new ParticleCollisionEvent { intersection = p });
+			go.SendMessage("OnParticleCollision", gameObject, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public struct MinMaxCurve
