@@ -56,7 +56,7 @@ public static class MenuScene
 		gm.Sheets = sheets;
 
 		MessageManager messages = SceneKit.Child<MessageManager>(ui, "Messages");
-		messages.Message = MessageBox(messages.gameObject);
+		messages.Message = SceneKit.MessageBox(messages.gameObject);
 
 		WelcomeSheet welcome = Sheet<WelcomeSheet>(sheets, "Welcome");
 		GarageSheet garageSheet = Sheet<GarageSheet>(sheets, "GarageSheet");
@@ -367,30 +367,9 @@ public static class MenuScene
 		return slider;
 	}
 
-	/// <summary>
-	/// A dialog: hidden until shown, faded by its TweenAlpha.
-	/// </summary>
-	private static T Dialog<T>(GameObject ui, string name) where T : MonoBehaviour
-	{
-		T dialog = SceneKit.Child<T>(ui, name, false);
-		TweenAlpha fade = SceneKit.Tween<TweenAlpha>(dialog.gameObject, 0.3f);
-		fade.from = 0f;
-		fade.to = 1f;
-		return dialog;
-	}
-
-	private static MessageUI MessageBox(GameObject parent)
-	{
-		MessageUI box = Dialog<MessageUI>(parent, "MessageBox");
-		box.Title = SceneKit.Label(box.gameObject, "Title");
-		box.Message = SceneKit.Label(box.gameObject, "Message");
-		box.OkLabel = SceneKit.Button(box.gameObject, "Ok", box.OnOk, "OK").GetComponentInChildren<UILabel>(true);
-		return box;
-	}
-
 	private static BuyFuelUI BuyFuelDialog(GameObject ui)
 	{
-		BuyFuelUI dialog = Dialog<BuyFuelUI>(ui, "BuyFuel");
+		BuyFuelUI dialog = SceneKit.Dialog<BuyFuelUI>(ui, "BuyFuel");
 		dialog.Liters = SceneKit.Label(dialog.gameObject, "Liters");
 		dialog.Price = SceneKit.Label(dialog.gameObject, "Price");
 		dialog.Tank = Slider(dialog.gameObject, "Tank", dialog.OnFuelAmountChanged);
@@ -402,7 +381,7 @@ public static class MenuScene
 
 	private static RateUI RateDialog(GameObject ui)
 	{
-		RateUI dialog = Dialog<RateUI>(ui, "Rate");
+		RateUI dialog = SceneKit.Dialog<RateUI>(ui, "Rate");
 		dialog.Description = SceneKit.Label(dialog.gameObject, "Description");
 		SceneKit.Button(dialog.gameObject, "RateOk", dialog.OnOk, "Rate");
 		SceneKit.Button(dialog.gameObject, "RateLater", dialog.OnCancel, "Later");
@@ -411,7 +390,7 @@ public static class MenuScene
 
 	private static OfferUI OfferDialog(GameObject ui)
 	{
-		OfferUI dialog = Dialog<OfferUI>(ui, "Offer");
+		OfferUI dialog = SceneKit.Dialog<OfferUI>(ui, "Offer");
 		dialog.Description = SceneKit.Label(dialog.gameObject, "Description");
 		SceneKit.Button(dialog.gameObject, "OfferOk", dialog.OnOk, "Watch");
 		SceneKit.Button(dialog.gameObject, "OfferCancel", dialog.OnCancel, "No thanks");

@@ -214,4 +214,25 @@ public static class SceneKit
 		found.Sort((a, b) => string.CompareOrdinal(a.Name, b.Name));
 		return found.Count > 0 ? found[0] : null;
 	}
+
+	/// <summary>
+	/// A dialog: hidden until shown, faded by its TweenAlpha.
+	/// </summary>
+	public static T Dialog<T>(GameObject ui, string name) where T : MonoBehaviour
+	{
+		T dialog = Child<T>(ui, name, false);
+		TweenAlpha fade = Tween<TweenAlpha>(dialog.gameObject, 0.3f);
+		fade.from = 0f;
+		fade.to = 1f;
+		return dialog;
+	}
+
+	public static MessageUI MessageBox(GameObject ui)
+	{
+		MessageUI box = Dialog<MessageUI>(ui, "MessageBox");
+		box.Title = Label(box.gameObject, "Title");
+		box.Message = Label(box.gameObject, "Message");
+		box.OkLabel = Button(box.gameObject, "Ok", box.OnOk, "OK").GetComponentInChildren<UILabel>(true);
+		return box;
+	}
 }

@@ -68,7 +68,7 @@ public static class WorldScene
 		gm.Notification.Label = SceneKit.Label(gm.Notification.gameObject, "Text");
 		SceneKit.Tween<TweenAlpha>(gm.Notification.Label.gameObject, 0.3f);
 		gm.Notification.Label.gameObject.SetActive(false);
-		SceneKit.Child<MessageManager>(ui, "Messages").Message = MessageBox(ui);
+		SceneKit.Child<MessageManager>(ui, "Messages").Message = SceneKit.MessageBox(ui);
 		Minimap(ui, sun);
 		FireUi(ui);
 
@@ -154,7 +154,7 @@ public static class WorldScene
 		hud.SimpleGPS = Gps(ui);
 		hud.PatientUI = SceneKit.Child<PatientUI>(ui, "PatientUI", false);
 
-		hud.BuyFuel = Dialog<BuyFuelUI>(ui, "BuyFuel");
+		hud.BuyFuel = SceneKit.Dialog<BuyFuelUI>(ui, "BuyFuel");
 		hud.BuyFuel.Liters = SceneKit.Label(hud.BuyFuel.gameObject, "Liters");
 		hud.BuyFuel.Price = SceneKit.Label(hud.BuyFuel.gameObject, "Price");
 		hud.BuyFuel.Tank = SceneKit.Child<UISlider>(hud.BuyFuel.gameObject, "Tank");
@@ -163,23 +163,23 @@ public static class WorldScene
 		hud.BuyFuel.PayAdsLbl = SceneKit.Button(hud.BuyFuel.gameObject, "BuyAds", hud.BuyFuel.SetAdsValues, "Ad").GetComponentInChildren<UILabel>(true);
 		SceneKit.Button(hud.BuyFuel.gameObject, "Cancel", hud.BuyFuel.OnBuyCancel);
 
-		hud.Help = Dialog<HelpUI>(ui, "Help");
+		hud.Help = SceneKit.Dialog<HelpUI>(ui, "Help");
 		hud.Help.PayLbl = SceneKit.Button(hud.Help.gameObject, "HelpPay", hud.Help.OnBuyMoney).GetComponentInChildren<UILabel>(true);
 		hud.Help.AdLbl = SceneKit.Button(hud.Help.gameObject, "HelpAd", hud.Help.OnBuyAds).GetComponentInChildren<UILabel>(true);
 		SceneKit.Button(hud.Help.gameObject, "Cancel", hud.Help.OnBuyCancel);
 
-		hud.Toll = Dialog<TollUI>(ui, "Toll");
+		hud.Toll = SceneKit.Dialog<TollUI>(ui, "Toll");
 		hud.Toll.DescLbl = SceneKit.Label(hud.Toll.gameObject, "Description");
 		hud.Toll.PayLbl = SceneKit.Button(hud.Toll.gameObject, "TollPay", hud.Toll.OnBuyMoney).GetComponentInChildren<UILabel>(true);
 		hud.Toll.AdLbl = SceneKit.Button(hud.Toll.gameObject, "TollAd", hud.Toll.OnBuyAds).GetComponentInChildren<UILabel>(true);
 		SceneKit.Button(hud.Toll.gameObject, "Cancel", hud.Toll.OnBuyCancel);
 
-		hud.Carwash = Dialog<CarwashUI>(ui, "Carwash");
+		hud.Carwash = SceneKit.Dialog<CarwashUI>(ui, "Carwash");
 		hud.Carwash.PayLbl = SceneKit.Button(hud.Carwash.gameObject, "WashPay", hud.Carwash.OnBuyMoney).GetComponentInChildren<UILabel>(true);
 		hud.Carwash.AdLbl = SceneKit.Button(hud.Carwash.gameObject, "WashAd", hud.Carwash.OnBuyAds).GetComponentInChildren<UILabel>(true);
 		SceneKit.Button(hud.Carwash.gameObject, "Cancel", hud.Carwash.OnBuyCancel);
 
-		hud.Reward = Dialog<RewardUI>(ui, "Reward");
+		hud.Reward = SceneKit.Dialog<RewardUI>(ui, "Reward");
 		hud.Reward.FundsLbl = SceneKit.Label(hud.Reward.gameObject, "Funds");
 		hud.Reward.BonusLbl = SceneKit.Label(hud.Reward.gameObject, "Bonus");
 		hud.Reward.ChestsLbl = SceneKit.Label(hud.Reward.gameObject, "Chests");
@@ -202,7 +202,7 @@ public static class WorldScene
 	/// </summary>
 	private static SimpleGPSUI Gps(GameObject ui)
 	{
-		SimpleGPSUI gps = Dialog<SimpleGPSUI>(ui, "GPSList");
+		SimpleGPSUI gps = SceneKit.Dialog<SimpleGPSUI>(ui, "GPSList");
 		gps.Grid = SceneKit.Child<UIGrid>(gps.gameObject, "Grid");
 		gps.NewItems = SceneKit.Label(gps.gameObject, "NewItems");
 		gps.MenuItemPrefab = SceneKit.Prefab("GPSPatient");
@@ -274,26 +274,5 @@ public static class WorldScene
 		fire.ProgressLbl = SceneKit.Label(fire.gameObject, "Progress");
 		fire.HealthTarget = new UIFollowTarget[] { SceneKit.Child<UIFollowTarget>(fire.gameObject, "Health 0"), SceneKit.Child<UIFollowTarget>(fire.gameObject, "Health 1") };
 		fire.HealthText = new HUDText[] { SceneKit.Add<HUDText>(fire.HealthTarget[0].gameObject), SceneKit.Add<HUDText>(fire.HealthTarget[1].gameObject) };
-	}
-
-	/// <summary>
-	/// A dialog: hidden until shown, faded by its TweenAlpha.
-	/// </summary>
-	private static T Dialog<T>(GameObject ui, string name) where T : MonoBehaviour
-	{
-		T dialog = SceneKit.Child<T>(ui, name, false);
-		TweenAlpha fade = SceneKit.Tween<TweenAlpha>(dialog.gameObject, 0.3f);
-		fade.from = 0f;
-		fade.to = 1f;
-		return dialog;
-	}
-
-	private static MessageUI MessageBox(GameObject ui)
-	{
-		MessageUI box = Dialog<MessageUI>(ui, "MessageBox");
-		box.Title = SceneKit.Label(box.gameObject, "Title");
-		box.Message = SceneKit.Label(box.gameObject, "Message");
-		box.OkLabel = SceneKit.Button(box.gameObject, "Ok", box.OnOk, "OK").GetComponentInChildren<UILabel>(true);
-		return box;
 	}
 }

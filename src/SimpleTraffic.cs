@@ -127,41 +127,42 @@ public class SimpleTraffic : MonoBehaviour
 
 	private bool IsBlocked()
 	{
-		if (IsAnyAhead(_current) || IsAnyAhead(_next))
-			return true;
-
-		CarGameManager gm = GameManager.Instance() as CarGameManager;
-
-		return gm != null && gm.LocalVehicle && IsAhead(gm.LocalVehicle.transform);
-	}
-
-	private bool IsAnyAhead(TrafficWaypoint wp)
-	{
-		if (wp == null)
-			return false;
-
-		foreach (SimpleTraffic other in wp.SimpleVehicles)
-		{
-			if (other != this && IsAhead(other.transform))
-				return true;
-		}
-
-		foreach (TrafficLogic other in wp.Vehicles)
-		{
-			if (IsAhead(other.transform))
-				return true;
-		}
-
-		return false;
+		return IsBlocked(this, SafeDistance, _current, _next);
 	}
 
 	/// <summary>
-	/// Within SafeDistance and inside a cone of about 45 degrees in front.
+	/// Whether another car on either waypoint, or the player's vehicle, is within safe distance and
+	/// inside a cone of about 45 degrees in front of car. TrafficLogic asks the same.
 	/// </summary>
-	private bool IsAhead(Transform other)
+	public static bool IsBlocked(Component car, float safe, TrafficWaypoint current, TrafficWaypoint next)
 	{
-		Vector3 d = other.position - _transf.position;
+		foreach (TrafficWaypoint wp in new TrafficWaypoint[] { current, next })
+		{
+			if (wp == null)
+				continue;
 
-		return d.sqrMagnitude < SafeDistance * SafeDistance && Vector3.Dot(d.normalized, _transf.forward) > 0.7f;
+			foreach (SimpleTraffic other in wp.SimpleVehicles)
+			{
+				if (other != car && IsAhead(car.transform, safe, other.transform))
+					return true;
+			}
+
+			foreach (TrafficLogic other in wp.Vehicles)
+			{
+				if (other != car && IsAhead(car.transform, safe, other.transform))
+					return true;
+			}
+		}
+
+		CarGameManager gm = GameManager.Instance() as CarGameManager;
+
+		return gm != null && gm.LocalVehicle && IsAhead(car.transform, safe, gm.LocalVehicle.transform);
+	}
+
+	private static bool IsAhead(Transform car, float safe, Transform other)
+	{
+		Vector3 d = other.position - car.position;
+
+		return d.sqrMagnitude < safe * safe && Vector3.Dot(d.normalized, car.forward) > 0.7f;
 	}
 }

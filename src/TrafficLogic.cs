@@ -198,41 +198,6 @@ public class TrafficLogic : MonoBehaviour
 			}
 		}
 
-		if (IsAnyAhead(_current) || IsAnyAhead(Next))
-			return true;
-
-		CarGameManager gm = GameManager.Instance() as CarGameManager;
-
-		return gm != null && gm.LocalVehicle && IsAhead(gm.LocalVehicle.transform);
-	}
-
-	private bool IsAnyAhead(TrafficWaypoint wp)
-	{
-		if (wp == null)
-			return false;
-
-		foreach (TrafficLogic other in wp.Vehicles)
-		{
-			if (other != this && IsAhead(other.transform))
-				return true;
-		}
-
-		foreach (SimpleTraffic other in wp.SimpleVehicles)
-		{
-			if (IsAhead(other.transform))
-				return true;
-		}
-
-		return false;
-	}
-
-	/// <summary>
-	/// Within SafeDistance and inside a cone of about 45 degrees in front.
-	/// </summary>
-	private bool IsAhead(Transform other)
-	{
-		Vector3 d = other.position - _transf.position;
-
-		return d.sqrMagnitude < SafeDistance * SafeDistance && Vector3.Dot(d.normalized, _transf.forward) > 0.7f;
+		return SimpleTraffic.IsBlocked(this, SafeDistance, _current, Next);
 	}
 }
