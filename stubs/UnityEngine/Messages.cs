@@ -116,26 +116,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static List<GameObject> ActiveSubtree(GameObject go)
-		{
-			List<GameObject> result = new List<GameObject>();
-			CollectActive(go, result);
-			return result;
-		}
-
-		private static void CollectActive(GameObject go, List<GameObject> result)
-		{
-			if (!go.activeInHierarchy)
-			{
-				return;
-			}
-			result.Add(go);
-			foreach (Transform child in go.transform._children)
-			{
-				CollectActive(child._gameObject, result);
-			}
-		}
-
 		// Awake once, then OnEnable when enabled; Start is queued for the next frame step.
 		// While a scene is being built this waits, so the builder's values are set first.
 		internal static void Activate(MonoBehaviour mb)
