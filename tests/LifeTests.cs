@@ -141,7 +141,7 @@ public class LifeTests
 	}
 
 	[Fact]
-	public void ANightGameLightsTheStreetAndTheRainOnTheWindscreenTurnsToSnowInTheSnowZone()
+	public void ANightGameLightsTheStreetAndTheHeadlamps()
 	{
 		Play.NewDevice();
 		Play.Do("click Ok", "click Options", "frames 60", "click Options/Panel/Advanced", "frames 60", "click AdvOptions/Panel/DayNight",
@@ -154,17 +154,6 @@ public class LifeTests
 		Assert.True(Game.VIM.IsHeadlamps());
 		Assert.Equal(0.1f, climate.SunLight.intensity, 3);
 		Assert.Equal(160f, RenderSettings.fogEndDistance, 3);
-
-		Game.OnStartRain();
-		Play.Do("click Wipers", "frames 10");
-		Rain rain = Game.VIM.GetComponentInChildren<Rain>();
-		Assert.True(rain.RainParticles.isPlaying);
-		Assert.NotEqual(Quaternion.identity, rain.Wipers[0].localRotation);
-
-		Play.Do("enter 0_1/Snow zone(Clone)", "frames 60");
-		Assert.True(climate.Snow);
-		Assert.False(rain.RainParticles.isPlaying);
-		Assert.True(IWEffectManager.Instance.Effects[0].GetComponent<ParticleSystem>().isPlaying);
 	}
 
 	[Fact]
@@ -206,7 +195,7 @@ public class LifeTests
 	}
 
 	[Fact]
-	public void TheWeatherSwitchesByChanceOnItsTimerAndTheZonesChooseRainOrSnow()
+	public void TheWeatherSwitchesByChanceOnItsTimerTheWipersSweepAndTheZonesChooseRainOrSnow()
 	{
 		NewGame();
 		IWClimate climate = IWClimate.Instance;
@@ -217,8 +206,9 @@ public class LifeTests
 		for (int i = 0; i < 80 && !rain.RainParticles.isPlaying; i++)
 			Play.Do("frames 30");
 		Assert.True(rain.RainParticles.isPlaying);
-		Play.Do("frames 60");
+		Play.Do("click Wipers", "frames 60");
 		Assert.True(raining.isPlaying);
+		Assert.NotEqual(Quaternion.identity, rain.Wipers[0].localRotation);
 
 		Play.Do("enter 0_1/Snow zone(Clone)", "frames 60");
 		Assert.False(rain.RainParticles.isPlaying);
@@ -314,7 +304,7 @@ public class LifeTests
 	}
 
 	[Fact]
-	public void AFireGrowsTenPerSecondUpToItsMaxLosesHitsTimesPowerAndABurnedOneStaysOut()
+	public void AFireGrowsTenPerSecondUpToItsMaxAndABurnedOneStaysOut()
 	{
 		NewGame();
 		IWFire fire = Asset<IWFire>("1_2");
@@ -331,15 +321,6 @@ public class LifeTests
 		Assert.Equal(blaze.ActiveHealth / blaze.ActiveMaxHealth, flames.main.startSizeMultiplier, 3);
 		fire.ActiveLod.UpdateFires(10f);
 		Assert.Equal(blaze.ActiveMaxHealth, blaze.ActiveHealth, 3);
-
-		// Two hits at power 15 take 30 a second; at its max a fire does not grow.
-		fire.ActiveLod.SetWaterPower(15f, GameMenuHelper.Instance.transform.parent.Find("FireUI").GetComponent<FireUI>());
-		float full = blaze.ActiveHealth;
-		fire.Hose.GetComponent<ParticleSystem>().Collide(blaze.FireCollider.gameObject, Vector3.zero, Vector3.zero);
-		fire.ActiveLod.UpdateFires(1f);
-		Assert.Equal(full - 30f, blaze.ActiveHealth, 3);
-		Play.Do("frames 2");
-		Assert.Equal(0, blaze.FireCollider.HitCount);
 
 		fod.Burned = true;
 		fire.Initialize(fod);

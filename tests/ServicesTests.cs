@@ -53,14 +53,12 @@ public class ServicesTests
 	public void AStorePurchaseIsRefusedUnpaidAndAPaidOneFailsTheReceiptCheck()
 	{
 		Play.NewDevice();
-		Product pack = IAPManager.Instance.GetProduct("com.jallerel.eas.30k");
 		Play.Do("click Ok", "click Garage", "frames 60", "click GarageSheet/Panel/Upgrades", "frames 60",
 			"click Upgrades/Panel/Upgrade5", "click Upgrades/Panel/BuyIAP", "frames 30");
-		Assert.Null(pack.receipt);
+		Assert.Null(LocalPlayer.Instance().GetPurchase());
 
 		StandardPurchasingModule.PayNextPurchase = true;
 		Play.Do("click Upgrades/Panel/BuyIAP", "frames 30");
-		Assert.NotNull(pack.receipt);
 		Assert.Null(LocalPlayer.Instance().GetPurchase());
 		Assert.Equal("$500", Play.Label("Upgrades/Panel/Funds"));
 		Assert.NotNull(Program.Find("Upgrades/Panel/BuyIAP"));

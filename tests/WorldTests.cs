@@ -90,9 +90,6 @@ public class WorldTests
 		Assert.True(Game.VIM.Dashboard.enabled);
 		Assert.Equal(SSTools.darkgreen, GameMenuHelper.Instance.Wipers.defaultColor);
 		Assert.True(Game.VIM.Beacons.IsActive);
-
-		IWClimate.Instance.SwitchRain();
-		Assert.True(Game.VIM.GetComponentInChildren<Rain>().RainParticles.isPlaying);
 	}
 
 	[Fact]
