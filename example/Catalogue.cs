@@ -166,7 +166,7 @@ public static class Catalogue
 	}
 
 	/// <summary>
-	/// An engine asset: a torque curve (Nm over rpm) scaled from a peak (none for a peak of 0), and a
+	/// An engine asset: a torque curve (Nm over rpm) scaled from a peak (none, null, for a peak of 0), and a
 	/// fuel consumption.
 	/// </summary>
 	private static EngineData Engine(string name, float consumption, float peakTorque)
@@ -176,7 +176,9 @@ public static class Catalogue
 		e.FuelConsumption = consumption;
 		float[] rpm = { 1000f, 2500f, 4000f, 5500f };
 		float[] share = { 0.7f, 1f, 0.9f, 0.7f };
-		e.TorqueCurve = new TorqueCurveData[peakTorque != 0f ? rpm.Length : 0];
+		if (peakTorque == 0f)
+			return e;
+		e.TorqueCurve = new TorqueCurveData[rpm.Length];
 		for (int i = 0; i < e.TorqueCurve.Length; i++)
 		{
 			e.TorqueCurve[i] = new TorqueCurveData();

@@ -33,6 +33,8 @@ public static class MenuScene
 		MenuGameManager gm = SceneKit.Add<MenuGameManager>(gmRoot);
 		AudioSource music = SceneKit.Add<AudioSource>(gmRoot);
 		TweenVolume musicFade = SceneKit.Tween<TweenVolume>(gmRoot, 1f);
+		// The music fades in from silence, and back to it when a game is loaded.
+		musicFade.from = 0f;
 		gm.GameDataPrefab = Catalogue.GameData;
 		gm.MainLight = mainLight;
 		gm.MenuAudio = music;
@@ -220,9 +222,10 @@ public static class MenuScene
 		options.DeSelectedColor = Color.white;
 		options.Music = Slider(p, "Music", options.OnMusicVolumeChanged);
 		options.SoundFx = Slider(p, "SoundFx", options.OnSoundFXVolumeChanged);
-		options.PlayerInput = EnumToggles(p, typeof(InputMode), 4, options.OnPlayerInputChanged, "Controls: ");
-		options.Quality = EnumToggles(p, typeof(Quality), 5, options.OnGameQualityChanged, "Quality: ");
-		options.Gearbox = EnumToggles(p, typeof(GearboxType), 6, options.OnGearboxChanged, "Gearbox: ");
+		options.PlayerInput = EnumToggles(p, Enum.GetValues(typeof(InputMode)), 4, options.OnPlayerInputChanged, "Controls: ");
+		options.Quality = EnumToggles(p, Enum.GetValues(typeof(Quality)), 5, options.OnGameQualityChanged, "Quality: ");
+		// The game has a gearbox toggle for these two only; eNone shows on the first.
+		options.Gearbox = EnumToggles(p, new GearboxType[] { GearboxType.eFront, GearboxType.eAutomatic }, 6, options.OnGearboxChanged, "Gearbox: ");
 		options.Traffic = SceneKit.Toggle(p, "TrafficOff", options.OnTrafficChanged);
 		Recolourable(options.Traffic.gameObject);
 		SceneKit.Add<LanguageSelection>(SceneKit.Child<UIPopupList>(p, "Language").gameObject);
@@ -339,9 +342,8 @@ public static class MenuScene
 		return names;
 	}
 
-	private static UIToggle[] EnumToggles(GameObject panel, Type type, int group, EventDelegate.Callback onChange, string notice)
+	private static UIToggle[] EnumToggles(GameObject panel, Array values, int group, EventDelegate.Callback onChange, string notice)
 	{
-		Array values = Enum.GetValues(type);
 		UIToggle[] toggles = new UIToggle[values.Length];
 		for (int i = 0; i < values.Length; i++)
 		{

@@ -123,6 +123,9 @@ public static class Program
 			case "release":
 				Press(arg, cmd == "press");
 				break;
+			case "drag":
+				Drag(arg);
+				break;
 			case "key":
 				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 				break;
@@ -140,7 +143,7 @@ public static class Program
 				Show();
 				break;
 			default:
-				Console.WriteLine("unknown: " + line + " (click PATH, center PATH, slide PATH VALUE, select PATH ITEM, frames N, press PATH, release PATH, key NAME, tilt X, enter NAME, exit NAME, show, quit)");
+				Console.WriteLine("unknown: " + line + " (click PATH, center PATH, slide PATH VALUE, select PATH ITEM, frames N, press PATH, release PATH, drag PATH X Y, key NAME, tilt X, enter NAME, exit NAME, show, quit)");
 				break;
 		}
 		return true;
@@ -158,7 +161,38 @@ public static class Program
 			Console.WriteLine("no active object '" + path + "'");
 			return;
 		}
+		if (go == _touched)
+			_touched = null;
 		go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
+	}
+
+	private static GameObject _touched;
+
+	/// <summary>
+	/// A finger on a widget at (X, Y) in the UI's world units ("drag Wheel/SteeringWheel 0.5 0"), as
+	/// NGUI's UICamera sends it: OnPress on the first touch, then OnDrag as it moves; "release PATH"
+	/// lifts it.
+	/// </summary>
+	private static void Drag(string arg)
+	{
+		string[] parts = arg.Split(' ');
+		GameObject go = parts.Length == 3 ? Find(parts[0]) : null;
+		if (go == null)
+		{
+			Console.WriteLine("no active object '" + arg + "'");
+			return;
+		}
+		Vector3 point = new Vector3(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture),
+			float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture), 0f);
+		Vector3 delta = point - UICamera.lastWorldPosition;
+		UICamera.lastWorldPosition = point;
+		UICamera.helperLastHit.point = point;
+		if (go != _touched)
+		{
+			_touched = go;
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		}
+		go.SendMessage("OnDrag", new Vector2(delta.x, delta.y), SendMessageOptions.DontRequireReceiver);
 	}
 
 	/// <summary>
@@ -307,6 +341,14 @@ public static class Program
 		ParticleSystem rain = IWEffectManager.Instance.Effects[1].GetComponent<ParticleSystem>();
 		Console.WriteLine("[screen] sky: " + (climate.Night ? "night" : "day") + ", sun " + Round(climate.SunLight.enabled ? climate.SunLight.intensity : 0f)
 			+ ", fog from " + Mathf.RoundToInt(RenderSettings.fogStartDistance) + " m, " + (snow.isPlaying ? "snowing" : rain.isPlaying ? "raining" : "dry"));
+		Collider player = PlayerTrigger();
+		if (player != null)
+			Console.WriteLine("[screen] vehicle at " + Ground(player.attachedRigidbody.transform.position) + ", heading " + Mathf.RoundToInt(player.attachedRigidbody.transform.eulerAngles.y));
+		foreach (WheelPlayerInput wheel in UnityEngine.Object.FindObjectsOfType<WheelPlayerInput>())
+		{
+			float turned = wheel.WheelObject.transform.eulerAngles.z;
+			Console.WriteLine("[screen] steering wheel turned " + Mathf.RoundToInt(turned > 180f ? turned - 360f : turned));
+		}
 		foreach (IWStreetLight light in UnityEngine.Object.FindObjectsOfType<IWStreetLight>())
 			Console.WriteLine("[screen] street light in " + light.transform.parent.name + ": " + (light.GetComponentInChildren<Light>().enabled ? "on" : "off"));
 		foreach (TrafficLogic car in UnityEngine.Object.FindObjectsOfType<TrafficLogic>())
@@ -318,7 +360,7 @@ public static class Program
 		foreach (NPCAgent visitor in UnityEngine.Object.FindObjectsOfType<NPCAgent>())
 			Console.WriteLine("[screen] " + visitor.name + (visitor.Target != null ? " heading for the " + visitor.Target.name : " waiting"));
 		IWMinimap map = IWMinimap.Instance;
-		if (map != null && map.IsVisible())
+		if (map != null && map.IsVisible() && map.MinimapParent.childCount > 0)
 		{
 			Vector3 tile = map.MinimapParent.GetChild(0).localPosition;
 			Console.WriteLine("[screen] minimap: " + map.MinimapParent.childCount + " tiles, the first at (" + Mathf.RoundToInt(tile.x) + ", " + Mathf.RoundToInt(tile.y) + "), turned " + Mathf.RoundToInt(map.MinimapParent.localEulerAngles.z));
@@ -353,6 +395,14 @@ public static class Program
 		MenuGameManager menu = MenuGameManager.Instance;
 		if (menu != null && menu.SheetManager != null && menu.SheetManager.ActiveSheet != null)
 			Console.WriteLine("[screen] sheet " + menu.SheetManager.ActiveSheet.name);
+		if (menu != null && menu.GarageSheet != null && menu.GarageSheet.VIM != null)
+		{
+			foreach (Renderer paint in menu.GarageSheet.VIM.PaintDirtTargets)
+			{
+				if (paint.gameObject.activeInHierarchy)
+					Console.WriteLine("[screen] garage vehicle's " + paint.name + ": " + paint.sharedMaterials[0].name);
+			}
+		}
 
 		// In the world: the light of the time of day, the fuel gauge, the depot's workshop while the
 		// vehicle is inside.

@@ -22,7 +22,8 @@ public static class VehiclePrefab
 		MeshRenderer paint = SceneKit.Add<MeshRenderer>(body);
 		paint.sharedMaterials = new Material[] { Blank("Paint") };
 		vim.PaintDirtTargets = new Renderer[] { paint };
-		vim.ExteriorObjects = new GameObject[] { body };
+		// Outside parts that the driver's camera and the garage hide; the painted body stays seen.
+		vim.ExteriorObjects = new GameObject[] { SceneKit.Child(root, "Exterior") };
 
 		axles.frontAxle.wheels = new Wheel[] { Wheel(root, "WheelFL"), Wheel(root, "WheelFR") };
 		axles.rearAxle.wheels = new Wheel[] { Wheel(root, "WheelRL"), Wheel(root, "WheelRR") };

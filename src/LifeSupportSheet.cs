@@ -46,8 +46,11 @@ public class LifeSupportSheet : SSMenuSheet
 			tag.ObjectValue = lifeSupportProperties;
 			this.UpdateButtonSprite(gameObject, (LifeSupportProperties)objectValue);
 		}
-		// Selecting the first slot shows its buy panel. Mods must not be empty.
+		// Selecting the first slot shows its buy panel; it fires OnModSelected only when it was off,
+		// so the panel is filled here as well. Mods must not be empty.
 		this.Mods[0].GetComponent<UIToggle>().value = true;
+		this._current = this._vehicle.LifeSupportArray[0];
+		this.UpdateBuySellInfo(this._current);
 
 		((AmbulanceVehicle)this.Garage.VIM).OpenDoors();
 	}

@@ -47,9 +47,12 @@ public class UpgradeSheet : SSMenuSheet
             UpdateButtonSprite(go, upg);
         }
 
-        // Turning on the first toggle fires OnUpgradeModSelected, which fills _current and the
-        // price panel.
+        // Turning on the first toggle fires OnUpgradeModSelected only when it was off, so the
+        // first upgrade of this vehicle fills _current and the price panel here as well.
         UpgradeMods[0].GetComponent<UIToggle>().value = true;
+        _current = _vehicle.Upgrades[0];
+        UpdateBuySellInfo(_current);
+        Upgrade.Set(_current, _vehicle);
     }
 
 

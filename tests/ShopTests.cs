@@ -27,11 +27,16 @@ public class ShopTests
 	public void ABoughtVehicleBecomesTheActiveOneAndStaysAfterARestart()
 	{
 		Play.NewDevice();
-		Play.Do("click Garage", "frames 60", "click GarageSheet/Panel/Vehicles", "frames 60",
+		Play.Do("click Garage", "frames 60", "click GarageSheet/Panel/Upgrades", "frames 60", "click Upgrades/Panel/Back", "frames 60",
+			"click GarageSheet/Panel/Vehicles", "frames 60",
 			"center Vehicles/Panel/Grid/Rescue Van", "click Vehicles/Panel/Buy", "frames 30");
 
 		Assert.Equal("$50", Play.Label("Vehicles/Panel/Funds"));
 		Assert.Equal(1, LocalPlayer.Instance().VehicleID);
+		// The upgrades reopened show the new vehicle's first upgrade and what it costs.
+		Play.Do("click Vehicles/Panel/Back", "frames 60", "click GarageSheet/Panel/Upgrades", "frames 60");
+		Assert.Equal("$600", Play.Label("Upgrades/Panel/ItemPrice"));
+		Assert.Equal("$550 需要", Play.Label("Upgrades/Panel/Locked/Text"));
 
 		Play.Restart();
 		Play.Do("click Garage", "frames 60");
@@ -46,6 +51,10 @@ public class ShopTests
 		Play.NewDevice();
 		Play.Do("click Garage", "frames 60", "click GarageSheet/Panel/Upgrades", "frames 60");
 		Assert.Equal("+11生命 @5500每分钟转速, +4% 燃油率", Play.Label("Upgrades/Panel/LCD/Property2"));
+		// The eco kit changes no power, only the fuel use.
+		Play.Do("click Upgrades/Panel/Upgrade5");
+		Assert.StartsWith("-", Play.Label("Upgrades/Panel/LCD/Property2"));
+		Play.Do("click Upgrades/Panel/Upgrade1");
 
 		Play.Do("click Upgrades/Panel/Buy", "frames 30", "click Upgrades/Panel/Back", "frames 60");
 		Assert.Equal("$200", Play.Label("GarageSheet/Panel/Funds"));
@@ -79,6 +88,7 @@ public class ShopTests
 			"center Paints/Panel/Grid/Red", "click Paints/Panel/Buy", "frames 30",
 			"click Paints/Panel/Back", "frames 60");
 		Assert.Equal("$350", Play.Label("GarageSheet/Panel/Funds"));
+		Assert.True(GarageVehicle().PaintDirtTargets[0].gameObject.activeInHierarchy);
 
 		Play.Restart();
 		Assert.Equal("Red", GarageVehicle().PaintDirtTargets[0].sharedMaterials[0].name);

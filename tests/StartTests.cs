@@ -108,11 +108,14 @@ public class StartTests
 		Play.Do("click Ok", "click Start", "frames 60");
 		Assert.Same(MenuGameManager.Instance.WelcomeSheet.Controls, MenuGameManager.Instance.SheetManager.ActiveSheet);
 
+		AudioSource music = GameObject.Find("_GameManager_").GetComponent<AudioSource>();
+		Assert.Equal(LocalPlayer.Instance().MusicVolume, music.volume);
 		Play.Do("click Tilt");
 		for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "LevelLoader"; i++)
 			Play.Do("frames 1");
 
 		Assert.Equal("LevelLoader", SceneManager.GetActiveScene().name);
+		Assert.Equal(0f, music.volume);
 		Assert.Equal("IW_World", Globals.NextLevelName);
 	}
 

@@ -19,9 +19,9 @@ public class WorldTests
 	/// From the main menu into the world until the vehicle is on the road and the screen faded in;
 	/// returns the overlay texts seen while loading.
 	/// </summary>
-	private static List<string> StartGame()
+	private static List<string> StartGame(string controls = "Tilt")
 	{
-		Play.Do("click Ok", "click Start", "frames 60", "click Tilt");
+		Play.Do("click Ok", "click Start", "frames 60", "click " + controls);
 		List<string> texts = new List<string>();
 		for (int i = 0; i < 2000 && (Game == null || Game.VIM == null); i++)
 		{
@@ -76,6 +76,24 @@ public class WorldTests
 	}
 
 	[Fact]
+	public void TheWheelControlSteersEachWayAndCentresWhenLetGo()
+	{
+		Play.NewDevice();
+		StartGame("Wheel");
+		Transform wheel = Program.Find("Wheel/SteeringWheel").transform;
+		float heading = Game.VIM.transform.eulerAngles.y;
+		Play.Do("press Wheel/Accelerator", "frames 60", "drag Wheel/SteeringWheel 0 0.5", "drag Wheel/SteeringWheel 0.5 0", "frames 30");
+		Assert.Equal(270f, wheel.eulerAngles.z, 1);
+		Assert.True(Game.VIM.transform.eulerAngles.y > heading + 5f);
+
+		Play.Do("release Wheel/SteeringWheel", "frames 30");
+		Assert.Equal(0f, wheel.eulerAngles.z, 1);
+		heading = Game.VIM.transform.eulerAngles.y;
+		Play.Do("drag Wheel/SteeringWheel 0 0.5", "drag Wheel/SteeringWheel -0.5 0", "frames 30");
+		Assert.True(Game.VIM.transform.eulerAngles.y < heading - 5f);
+	}
+
+	[Fact]
 	public void TheHudButtonsSwitchCruiseLightsCameraWipersAndBeacons()
 	{
 		NewGame();
@@ -116,11 +134,11 @@ public class WorldTests
 	{
 		NewGame();
 		// Patients in the cells in sight (101, 146, 202) are not offered; with 302 resting, the
-		// difficult one left is 301, which no road reaches.
+		// difficult one left is 301.
 		Patient(302).ResetTime = SSTools.Seconds() + 3600;
 		Play.Do("click GPS", "frames 20");
 		UILabel[] items = GameMenuHelper.Instance.SimpleGPS.Grid.GetComponentsInChildren<UILabel>();
-		Assert.Equal(new[] { "Simple - 5km", "Simple - 5km", "Normal - 5km" }, System.Array.ConvertAll(items, l => l.text));
+		Assert.Equal(new[] { "Simple - 5km", "Simple - 5km", "Normal - 5km", "Difficult - 4km" }, System.Array.ConvertAll(items, l => l.text));
 		Play.Do("click GPSPatient(Clone)", "frames 20");
 		IWHospitalCell hospital = IWPlayer.Instance.Cell as IWHospitalCell;
 		Assert.Equal("5km", Play.Label("HUD/RouteDistance"));
@@ -203,10 +221,12 @@ public class WorldTests
 		Assert.Equal(new[] { "0_2", "1_2", "1_1", "0_1", "0_0", "1_0" }, keys);
 		Assert.Equal(IWDirection.IWEast, route.path[5].entry);
 
-		// Patient 202 in 0_3 is reached from its east side, which is the edge of the map.
+		// Patient 202 in 0_3 is reached from its west side; its east side is the edge of the map.
+		Assert.Equal("0_3", iw.FindRouteToCell(0, 3, IWDirection.IWWest, here).path[^1].key);
 		Assert.Equal(0, iw.FindRouteToCell(0, 3, IWDirection.IWEast, here, IWDestinationType.IWDestination1, false).path.Count);
 		Assert.Null(iw.FindRouteToCell(0, 2, IWDirection.IWNorth, here));
 
+		Patient(202).AccessFrom = (int)IWDirection.IWEast;
 		Game.OnNavigateToEmergency(Patient(202));
 		Play.Do("frames 5");
 		Assert.Equal("Unable to find patient!", Play.Label("Notification/Text"));
