@@ -12,6 +12,11 @@ public static class Program
 {
 	private const int MaxStartFrames = 3000;
 
+	/// <summary>
+	/// The widget a finger is on since a "drag" line, until "release".
+	/// </summary>
+	private static GameObject _touched;
+
 	public static int Main(string[] args)
 	{
 		UILabel.PrintChanges = true;
@@ -166,8 +171,6 @@ public static class Program
 		go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
 	}
 
-	private static GameObject _touched;
-
 	/// <summary>
 	/// A finger on a widget at (X, Y) in the UI's world units ("drag Wheel/SteeringWheel 0.5 0"), as
 	/// NGUI's UICamera sends it: OnPress on the first touch, then OnDrag as it moves; "release PATH"
@@ -184,14 +187,16 @@ public static class Program
 		}
 		Vector3 point = new Vector3(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture),
 			float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture), 0f);
-		Vector3 delta = point - UICamera.lastWorldPosition;
-		UICamera.lastWorldPosition = point;
 		UICamera.helperLastHit.point = point;
 		if (go != _touched)
 		{
+			// A new touch lands here: it has not moved yet.
 			_touched = go;
+			UICamera.lastWorldPosition = point;
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		}
+		Vector3 delta = point - UICamera.lastWorldPosition;
+		UICamera.lastWorldPosition = point;
 		go.SendMessage("OnDrag", new Vector2(delta.x, delta.y), SendMessageOptions.DontRequireReceiver);
 	}
 
