@@ -316,7 +316,7 @@ public class APIManager : MonoBehaviour {
 		{
 			int id = SSTools.GetDictInt("id", d);
 			if(d.Contains("name")) resp.Add("name", d["name"]);
-			resp.Add("id", 0);
+			resp.Add("id", id);
 			if(d.Contains("uniqueid")) resp.Add("uniqueid", d["uniqueid"]);
 			resp.Add("savekey", "savekey");
 			return Json.Serialize(resp);

@@ -235,14 +235,15 @@ public class AccessorySheet : SSMenuSheet
 			
 			// Only the item still centered is equipped and shown; a reply for an item scrolled
 			// away just marks it owned.
-			if(_current == prop)
+			if(prop && _current == prop)
 			{
 				_vehicle.SetAccessory(_type, _current.ID);
 				_local.Save(_data);
 				UpdateBuySellInfo(prop);
 			}
 			
-			_manager.Notification.Add("You bought '" + prop.Name + "'", true);
+			if(prop)
+				_manager.Notification.Add("You bought '" + prop.Name + "'", true);
 			UpdateFunds();
 		}
 		else
@@ -251,6 +252,7 @@ public class AccessorySheet : SSMenuSheet
 				_manager.Notification.Add("Not enough funds!", false);
 			else
 				_manager.Notification.Add("Transaction failed, please try again later!", false);
+			UpdateBuySellInfo(_current);
 		}
 	}
 

@@ -36,8 +36,8 @@ public class Achievement_NotEnoughTime : Achievement
 
 		if(key == "time_remaining")
 		{
-			// Compared against 100 as the code stands.
-			_time = System.Convert.ToInt32(args) >= 100;
+			// Under 10 seconds of life support left at delivery.
+			_time = System.Convert.ToInt32(args) < 10;
 		}
 
 		if(_fuel && _patient && _time)

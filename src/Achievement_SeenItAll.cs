@@ -18,9 +18,13 @@ public class Achievement_SeenItAll : Achievement
 			int val = System.Convert.ToInt32(args);
 			// Difference since the last distance report, toward 5000.
 			int steps = val - _current;
-			_completed = val >= 5000;
-			IncrementAchievement(steps, _current, 5000);
-			_current = val;
+			// Guards against a lower distance than the one last sent.
+			if(steps >= 0)
+			{
+				_completed = val >= 5000;
+				IncrementAchievement(steps, _current, 5000);
+				_current = val;
+			}
 		}
 	}
 

@@ -18,9 +18,13 @@ public class Achievement_YouGotIt : Achievement
 			int val = System.Convert.ToInt32(args);
 			// Difference since the last report, toward 1000.
 			int steps = val - _current;
-			_completed = val >= 1000;
-			IncrementAchievement(steps, _current, 1000);
-			_current = val;
+			// Guards against a lower distance than the one last sent.
+			if(steps >= 0)
+			{
+				_completed = val >= 1000;
+				IncrementAchievement(steps, _current, 1000);
+				_current = val;
+			}
 		}
 	}
 

@@ -80,8 +80,8 @@ public class AddFundsUI : MonoBehaviour
         else
             AdsLbl.text = "Sorry, free funds not available!";
 
-        // Enabled state follows ads only, not adValue.
-        AdsLbl.GetComponentInParent<UIButton>().isEnabled = ads;
+        // Enabled only when the label offers free funds.
+        AdsLbl.GetComponentInParent<UIButton>().isEnabled = ads && adValue > 0;
 
         // Get valid funds amounts
         foreach (var btn in BuyFundsBtn)

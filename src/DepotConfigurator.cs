@@ -17,13 +17,13 @@ public class DepotConfigurator : MonoBehaviour {
             return;
 
         if (_sfxcurvolume < _sfxvolume) {
-            _sfxcurvolume += Time.time * _sfxvolume / 1000.0f;
+            _sfxcurvolume += Time.deltaTime;
             if (_sfxcurvolume > _sfxvolume)
                 _sfxcurvolume = _sfxvolume;
 
             this.ApplyVolume(_sfxcurvolume);
         } else {
-            _sfxcurvolume -= Time.time * _sfxvolume / 1000.0f;
+            _sfxcurvolume -= Time.deltaTime;
             if (_sfxcurvolume < _sfxvolume)
                 _sfxcurvolume = _sfxvolume;
 
@@ -52,8 +52,12 @@ public class DepotConfigurator : MonoBehaviour {
     }
 
     public void PlayAudio(bool play) {
-        foreach (AudioSource src in DepotAudios)
-            src.Play();
+        foreach (AudioSource src in DepotAudios) {
+            if (play)
+                src.Play();
+            else
+                src.Stop();
+        }
     }
 
     /// <summary>

@@ -44,6 +44,7 @@ public class LCDVehicle : MonoBehaviour
 			this.Property1.text = string.Empty;
 			this.Property2.text = string.Empty;
 			this.Property3.text = string.Empty;
+			this.Property4.text = string.Empty;
 			this.Mileage.text = "-km";
 		}
 	}

@@ -59,7 +59,7 @@ public class NetworkUI : MonoBehaviour
 
             _idx--;
 
-            if (_idx == CycleSize - 1)
+            if (_idx <= CycleSize - 1)
             {
                 _reverse = false;
                 _idx = 0;

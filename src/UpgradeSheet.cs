@@ -274,6 +274,7 @@ public class UpgradeSheet : SSMenuSheet
             {
                 _manager.Notification.Add("Transaction failed, please try again later!", false);
             }
+            UpdateBuySellInfo(_current);
         }
     }
 

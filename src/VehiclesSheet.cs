@@ -182,7 +182,7 @@ public class VehiclesSheet : SSMenuSheet {
 		else
 		{
 			// Disabled while the request is pending; UpdateBuySellInfo sets the state again after
-			// a successful purchase of the current vehicle.
+			// a successful purchase of the current vehicle or a failed one.
 			BuySellBtn.isEnabled = false;
 			
 			Dictionary<string, object> data = new Dictionary<string, object>();	
@@ -218,10 +218,12 @@ public class VehiclesSheet : SSMenuSheet {
 		else if(r.Error == "errNoFunds")
 		{
 			_manager.Notification.Add ("Not enough funds!", false);
+			UpdateBuySellInfo(_current);
 		}
 		else
 		{
 			_manager.Notification.Add ("Transaction failed, please try again later!", false);
+			UpdateBuySellInfo(_current);
 		}
 	}
 	

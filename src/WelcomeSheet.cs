@@ -194,8 +194,8 @@ public class WelcomeSheet : SSMenuSheet
         {
             GarageAnim.PlayForward();
             _saveState = _local.GetSaveForServer(_data);
+            StartCoroutine(SetCameraZAfterDelay(  ) );
         }
-        StartCoroutine(SetCameraZAfterDelay(  ) );
     }
     IEnumerator SetCameraZAfterDelay(  )
     {
@@ -335,7 +335,7 @@ public class WelcomeSheet : SSMenuSheet
                     if (vh.Count > 3)
                     {
                         if (vh[3].GetType() == typeof(Int64) || vh[3].GetType() == typeof(Int32))
-                            fuelconsume = (int)((long)vh[3]);
+                            fuelconsume = Convert.ToInt64(vh[3]);
                         else if (vh[3].GetType() == typeof(double))
                             fuelconsume = (float)Convert.ToDouble(vh[3]);
                     }
@@ -665,6 +665,6 @@ public class WelcomeSheet : SSMenuSheet
         base.UpdateFunds();
         TMP_Funds.text = "$" + _local.Funds.ToString();
         TMP_Patients.text = _local.Patients.ToString();
-        TMP_Vehicle.text = _data.GetVehicle(_local.VehicleID).Name.ToUpper();
+        TMP_Vehicle.text = _local.VehicleID < 0 ? string.Empty : _data.GetVehicle(_local.VehicleID).Name.ToUpper();
     }
 }

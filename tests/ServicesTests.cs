@@ -35,6 +35,14 @@ public class ServicesTests
 	}
 
 	[Fact]
+	public void SoundFxTurnedDownToZeroSilencesTheDepot()
+	{
+		Play.NewDevice();
+		Play.Do("click Ok", "click Options", "frames 60", "slide Options/Panel/SoundFx 0", "frames 60");
+		Assert.Equal(0f, Program.Find("Depot/DepotAudio").GetComponent<AudioSource>().volume);
+	}
+
+	[Fact]
 	public void DeleteSaveNeedsSignInAndTheRefusedCloudDeleteKeepsTheSave()
 	{
 		Play.NewDevice();
@@ -177,6 +185,19 @@ public class ServicesTests
 		am.Report("crash", 50);
 		am.Report("washed", true);
 		Assert.True(crash.Unlocked && polished.Unlocked);
+	}
+
+	[Fact]
+	public void NotEnoughTimeUnlocksOnADeliveryWithUnderTenSecondsLeftAfterRefuelling()
+	{
+		AchievementManager am = AchievementManager.Instance;
+		Achievement_NotEnoughTime time = new Achievement_NotEnoughTime();
+		am.Add(time);
+
+		am.Report("patient_on_board", true);
+		am.Report("fill_fuel", true);
+		am.Report("time_remaining", 9);
+		Assert.True(time.Unlocked);
 	}
 
 	[Fact]
