@@ -78,13 +78,16 @@ public class FireUI : MonoBehaviour
     public void Hide()
     {
         _done = true;
+        UIEventListener.Get(JoyKnob).onDragStart -= OnDragStart;
+        UIEventListener.Get(JoyKnob).onDragEnd -= OnDragEnd;
+        UIEventListener.Get(JoyKnob).onDrag -= OnDrag;
         gameObject.SetActive(false);
     }
 
 	public void OnClose()
 	{
         // After Hide, OnClose does nothing, so the close callback runs only for a panel closed
-        // without Hide.
+        // without Hide; Hide has already undone the subscriptions.
         if (!_done)
 		{
 			UIEventListener.Get(JoyKnob).onDragStart -= OnDragStart;
@@ -107,7 +110,7 @@ public class FireUI : MonoBehaviour
     	_knobTransf.localPosition = _defaultKnobPos;
        _drag = false;
 
-    	// NGUI delegates stack, so each subscription here is undone in OnClose.
+    	// NGUI delegates stack, so each subscription here is undone in Hide or OnClose.
     	UIEventListener.Get(JoyKnob).onDragStart += OnDragStart;
     	UIEventListener.Get(JoyKnob).onDragEnd += OnDragEnd;
     	UIEventListener.Get(JoyKnob).onDrag += OnDrag;
@@ -131,6 +134,9 @@ public class FireUI : MonoBehaviour
         }
 
         _drag = false;
+        // The knob springs back, and the steering with it.
+        _valueX = 0f;
+        _valueY = 0f;
 
     }
     private void OnDrag(GameObject go, Vector2 delta)

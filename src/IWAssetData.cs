@@ -79,6 +79,10 @@ public class IWAssetData
         pos0 = iwad.pos0;
         pos1 = iwad.pos1;
         rot = iwad.rot;
+        pos2 = iwad.pos2;
+        rot1 = iwad.rot1;
+        rot2 = iwad.rot2;
+        custom = iwad.custom;
     }
 
     /// <summary>

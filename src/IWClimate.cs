@@ -491,9 +491,7 @@ public class IWClimate : MonoBehaviour {
 	public void SetState(bool snow, bool outside) {
 		this._isOutside = outside;
 		this._issnow = snow;
-		if(this._issnow) {
-			this.SetSnowWeather(this._issnow);
-		}
+		this.SetSnowWeather(this._issnow);
 	}
 	
 	public void UpdateMaterials(IWMaterialSwap[] Swap) {
@@ -518,6 +516,11 @@ public class IWClimate : MonoBehaviour {
 					}
 				}
 			}
+		}
+		// The level's swap has just been copied over the targets, so the night and snow looks go
+		// back on.
+		if(this._night) {
+			this.UpdateNightMaterials(true);
 		}
 		if(this._issnow) {
 			this.SetSnowWeather(this._issnow);

@@ -719,8 +719,10 @@ public class IWGameManager : CarGameManager
     {
         Debug.LogError("这里加原生");
         MFADManager.ShowADOnPlay();
-        // Making the body kinematic stops it from moving while the scene fades out.
-        _vim.GetComponent<Rigidbody>().isKinematic = true;
+        // Making the body kinematic stops it from moving while the scene fades out; while the
+        // world is still loading there is no vehicle yet.
+        if (_vim != null)
+            _vim.GetComponent<Rigidbody>().isKinematic = true;
         // this fixes the ambulance being respawned in depot
         // ambulance will now be respawned next to the base tile
         GameData.GetVehicle(_local.VehicleID).InDepot = false;
@@ -730,8 +732,11 @@ public class IWGameManager : CarGameManager
     private void StartExit()
     {
         Stats.PlayTime = Mathf.RoundToInt(Time.time - _gameStartTime);
-        Stats.Distance += _vim.TravelDistance;
-        Stats.Fuel += _vim.GetFuelConsumed();
+        if (_vim != null)
+        {
+            Stats.Distance += _vim.TravelDistance;
+            Stats.Fuel += _vim.GetFuelConsumed();
+        }
 
         _local.LoadAdOnLevelLoad = true;
         _gmh.QuitConfirm.SetActive(false);
@@ -1999,6 +2004,8 @@ public class IWGameManager : CarGameManager
                 _gmh.Reward.Show(adv, true, funds - _local.Funds, chests, bonus, booster, nbooster, newpod, OnRewardOk, OnRewardBonus);
             });
         }
+        else
+            HandleResponseError(r);
     }
 
     private void ShowAmbulanceGameplayUI(bool show)
@@ -2067,12 +2074,11 @@ public class IWGameManager : CarGameManager
         int count = 0;
 
         // The draw is repeated until it gives a patient that is available and whose cell is not
-        // currently visible. It stops after 100 draws and returns whatever the last draw gave, so
-        // the result can be null.
+        // currently visible. It gives null when the catalogue has none or 100 draws found none.
         do
         {
             if (++count > 100)
-                break;
+                return null;
 
             pod = GameData.GetPatientObjectData(cat);
         }
@@ -2375,6 +2381,12 @@ public class IWGameManager : CarGameManager
         {
             _resourceTimer.Cancel();
             _resourceTimer = null;
+        }
+
+        if (_fadeInTimer != null)
+        {
+            _fadeInTimer.Cancel();
+            _fadeInTimer = null;
         }
     }
 

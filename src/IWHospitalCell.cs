@@ -118,8 +118,7 @@ public class IWHospitalCell : IWIntersection
     {
         base.Start();
         // Order here decides which arrow Update picks when more than one is active: the first
-        // active one wins. Unassigned fields are still added, so every slot must be set before
-        // Update runs.
+        // active one wins. Unassigned fields are still added, and Update passes over them.
         _arrows.Add(EnterFromNorth);
         _arrows.Add(EnterFromSouth);
         _arrows.Add(EnterFromWest);
@@ -146,7 +145,7 @@ public class IWHospitalCell : IWIntersection
         int index = 0;
         for(; index < _arrows.Count; index++)
         {
-            if(_arrows[index].activeSelf)
+            if(_arrows[index] && _arrows[index].activeSelf)
             {
                 break;
             }

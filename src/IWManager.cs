@@ -1352,7 +1352,7 @@ public class IWManager : MonoBehaviour
 			IWCellData cd = rd.celldata;
 			IWCell c = _prefabs[cd.prefabid].GetComponent<IWCell>();
 			if (cd.destinations && minDestDistance == 0) {
-				for (int i = 0; i < cd.destassets.Count; i++) {
+				for (int i = 0; i < cd.destassets.Count && i < c.Destinations.Length; i++) {
 					if (cd.destassets[i] >= 0) {
 						IWDestination d = c.Destinations[i];
 						if (((int)d.AccessFrom & (int)rd.entry) > 0 && d.Type == type) {

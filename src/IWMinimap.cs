@@ -216,9 +216,10 @@ public class IWMinimap : MonoBehaviour
             {
                 foreach (string f in _cacheFiles)
                 {
-                    // Substring match on the prefix and tile key; a cached name whose version
-                    // differs from the current level version is deleted and the tile rebuilt.
-                    if (f.ToLower().IndexOf(savename) >= 0)
+                    // The file name starts with the prefix, the tile key and a dash; a cached
+                    // name whose version differs from the current level version is deleted and
+                    // the tile rebuilt.
+                    if (f.Substring(f.LastIndexOfAny(new char[] { '/', '\\' }) + 1).ToLower().StartsWith(savename + "-"))
                     {
                         // The version is read between the last dash and the extension, matching
                         // the name written below.
@@ -392,7 +393,7 @@ public class IWMinimap : MonoBehaviour
         RenderTexture.active = null;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         _instance = null;
     }

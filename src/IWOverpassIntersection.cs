@@ -128,15 +128,15 @@ public class IWOverpassIntersection : IWCell
 			newarrow = ArrowStraightL;
 		} 
 
-        // New arrow is shown before the old is hidden; if they are the same object it stays on
-        // after being turned off, so the order matters only for distinct arrows.
+        // The old arrow is hidden before the new one is shown, so picking the same arrow again
+        // leaves it shown.
         if (newarrow != null)
         {
-            newarrow.SetActive(true);
             if (_activeDirectionArrow)
             {
                 _activeDirectionArrow.SetActive(false);
             }
+            newarrow.SetActive(true);
             _activeDirectionArrow = newarrow;
         }
    }

@@ -31,6 +31,16 @@ public class IWText : IWAsset
 		_scale = Transf.localScale;
 	}
 	
+	void OnDestroy()
+	{
+		// The material and the texture the text was rendered into are this object's own.
+		if (_mat != null)
+		{
+			DestroyImmediate(_mat.mainTexture);
+			DestroyImmediate(_mat);
+		}
+	}
+	
 	/// <summary>
 	/// The layout must match SerializeCustom: text, font size, [r,g,b,a], scale.
 	/// </summary>
@@ -85,10 +95,12 @@ public class IWText : IWAsset
 		
 		_update = false;
 			
-		// Each text gets its own material instance, created once and reused on later renders.
+		// Each text gets its own material instance, created once and reused on later renders,
+		// with its own texture: the base material's is not drawn over.
 		if (_mat == null)
 		{
 			_mat = new Material(BaseMaterial);
+			_mat.mainTexture = null;
 		}
 		
 		im.RenderText(Text, FontSize, BackColor, _mat, GetComponent<Renderer>());

@@ -97,9 +97,10 @@ public class IWTollGate : IWAsset {
 	
 	void OnDisable()
 	{
-		// Disabling clears the player count and returns the gate to its closed pose with a solid
-		// collider.
+		// Disabling clears the player and traffic counts and returns the gate to its closed pose
+		// with a solid collider.
 		_counter = 0;
+		_npccounter = 0;
 		if (_tw)
 		{
 			_tw.ResetToBeginning();

@@ -201,7 +201,7 @@ public class NPCAgent : MonoBehaviour
 			trys++;
 		}
 
-		return (trys < 100) ? dest : null;
+		return dest.IsAvailable() ? dest : null;
 	}
 
 	NPCAgentTarget GetRandomDestination()

@@ -227,6 +227,16 @@ public class NPCMovement : MonoBehaviour
 			_startTimer.Cancel();
 			_startTimer = null;
 		}
+		if(_lockTimer)
+		{
+			_lockTimer.Cancel();
+			_lockTimer = null;
+		}
+		if(_waveTimer)
+		{
+			_waveTimer.Cancel();
+			_waveTimer = null;
+		}
 	}
 
 	protected virtual void Update ()

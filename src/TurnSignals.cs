@@ -59,8 +59,9 @@ public class TurnSignals : MonoBehaviour
 	{
 		_left = left;
 		_right = right;
-		// Steering at activation is the reference for the automatic switch-off.
+		// Steering at activation is the reference for the automatic switch-off, which arms anew.
 		_turnStart = _controller.steerInput;
+		_autooff = false;
 		_phaseTime = Time.time;
 		
 		DirLeftMat.SetFloat("_Intensity", InitialIntensity);

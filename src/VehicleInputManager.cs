@@ -307,8 +307,8 @@ public class VehicleInputManager : CarController
             {
                 // Exhaust particles scale with rpm, for example 1000 rpm gives 12 particles per
                 // second at speed 0.5. They darken from white to black as throttle goes from 0 to
-                // 1, and stop when the tank is empty.
-                if (FuelTank.currentFuel > 0)
+                // 1, and stop when the tank is empty; a vehicle without a tank never runs dry.
+                if (FuelTank == null || FuelTank.currentFuel > 0)
                 {
                     ps.emissionRate = drivetrain.rpm * 0.012f;
                     ps.startSpeed = drivetrain.rpm * 0.0005f;
@@ -1173,8 +1173,7 @@ public class VehicleInputManager : CarController
             {
                 ParticleSystem[] ps = ap.gameObject.GetComponentsInChildren<ParticleSystem>(true);
 
-                // The exhaust particles of the shown exhaust replace any earlier set. Update reads
-                // FuelTank on them without a null check.
+                // The exhaust particles of the shown exhaust replace any earlier set.
                 _exhausts = new ParticleSystem[ps.Length];
 
                 for (int i = 0; i < ps.Length; i++)

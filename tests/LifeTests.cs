@@ -69,6 +69,11 @@ public class LifeTests
 		SimpleTraffic van = Running<SimpleTraffic>();
 		toll.SendMessage("OnTriggerEnter", van.GetComponent<Collider>());
 		Assert.False(toll.GateCollider.enabled);
+		// Switched off with the van inside and on again, the gate still opens for it.
+		toll.gameObject.SetActive(false);
+		toll.gameObject.SetActive(true);
+		toll.SendMessage("OnTriggerEnter", van.GetComponent<Collider>());
+		Assert.False(toll.GateCollider.enabled);
 		toll.SendMessage("OnTriggerExit", van.GetComponent<Collider>());
 		Assert.True(toll.GateCollider.enabled);
 	}
@@ -154,6 +159,12 @@ public class LifeTests
 		Assert.True(Game.VIM.IsHeadlamps());
 		Assert.Equal(0.1f, climate.SunLight.intensity, 3);
 		Assert.Equal(160f, RenderSettings.fogEndDistance, 3);
+
+		// A level's own glass copied over the lamps' keeps them lit at night.
+		IWMaterialSwap swap = new IWMaterialSwap { Base = climate.NightMatMaps[0].Target, Override = new Material { color = Color.white } };
+		IWManager.Instance.LevelMaterials = new[] { new IWLevelMaterial { LevelName = "map", Swap = new[] { swap } } };
+		IWManager.Instance.SetLevelMaterials("map");
+		Assert.Equal(Color.yellow, swap.Base.color);
 	}
 
 	[Fact]
@@ -263,6 +274,14 @@ public class LifeTests
 		Assert.Same(sign.Mat, sign.GetComponent<Renderer>().material);
 		Assert.IsType<Texture2D>(sign.Mat.mainTexture);
 		Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), sign.transform.localScale);
+
+		// A second sign from a base material with a texture renders into a texture of its own.
+		sign.BaseMaterial.mainTexture = new Texture2D(256, 64, TextureFormat.ARGB32, false);
+		IWText ward = IWManager.Instance.GetCellAsset(12) as IWText;
+		ward.DeSerializeCustom(new List<object> { "Ward", 24, new List<object> { 1.0, 1.0, 1.0, 1.0 }, 1.0 });
+		Play.Do("frames 3");
+		Assert.IsType<Texture2D>(ward.Mat.mainTexture);
+		Assert.NotSame(sign.BaseMaterial.mainTexture, ward.Mat.mainTexture);
 	}
 
 	private static void Hose(IWFire fire, float seconds)
@@ -293,6 +312,17 @@ public class LifeTests
 		Assert.True(fire.enabled && fire.GetComponentInChildren<FireTriggerHelper>().gameObject.activeSelf);
 
 		FireUI ui = GameMenuHelper.Instance.transform.parent.Find("FireUI").GetComponent<FireUI>();
+		// Shown again after Hide, the joystick moves once per drag and centres when let go.
+		ui.Show(null);
+		ui.Hide();
+		ui.Show(null);
+		Play.Do("frames 1");
+		ui.JoyKnob.SendMessage("OnDragStart");
+		ui.JoyKnob.SendMessage("OnDrag", new Vector2(50f, 0f));
+		Assert.Equal(0.25f, ui.ValueX, 3);
+		ui.JoyKnob.SendMessage("OnDragEnd");
+		Assert.Equal(0f, ui.ValueX);
+
 		fire.ActiveLod.SetWaterPower(20f, ui);
 		Hose(fire, 5f);
 		Assert.True(fire.Extinguished);

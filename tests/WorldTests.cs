@@ -132,7 +132,13 @@ public class WorldTests
 	[Fact]
 	public void TheGpsListsPatientsAndRoutesToTheChosenOneUntilItIsReached()
 	{
-		NewGame();
+		Play.NewDevice();
+		// The hospital cell's depot entry from the north is left unassigned; a pointer on its west
+		// exit faces north, away from the ambulance.
+		IWHospitalCell prefab = WorldPrefabs.Cells[9].GetComponent<IWHospitalCell>();
+		prefab.EnterFromNorth = null;
+		new GameObject("Pointer").transform.parent = prefab.ExitToWest.transform;
+		StartGame();
 		// Patients in the cells in sight (101, 146, 202) are not offered; with 302 resting, the
 		// difficult one left is 301.
 		Patient(302).ResetTime = SSTools.Seconds() + 3600;
@@ -143,6 +149,7 @@ public class WorldTests
 		IWHospitalCell hospital = IWPlayer.Instance.Cell as IWHospitalCell;
 		Assert.Equal("5km", Play.Label("HUD/RouteDistance"));
 		Assert.True(hospital.ExitToWest.activeSelf);
+		Assert.False(hospital.ExitToWest.transform.Find("Pointer").gameObject.activeSelf);
 
 		// The patient in the next cell to the south, the way the ambulance faces.
 		Game.OnNavigateToEmergency(Patient(101));
@@ -178,6 +185,18 @@ public class WorldTests
 		Assert.Equal("0_1", IWPlayer.Instance.Cell.GetKey());
 		Assert.Equal(vp.Fuel, Game.VIM.GetFuelLevel());
 		Assert.False(Patient(101).IsAvailable());
+	}
+
+	[Fact]
+	public void QuittingWhileTheWorldLoadsGoesBackToTheMenu()
+	{
+		Play.NewDevice();
+		Play.Do("click Ok", "click Start", "frames 60", "click Tilt");
+		for (int i = 0; i < 2000 && Play.Label("Overlay/Text") != "Preparing...50%"; i++)
+			Play.Do("frames 1");
+		Play.Do("key Escape", "frames 2", "click QuitYes", "frames 300");
+		Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
@@ -230,5 +249,22 @@ public class WorldTests
 		Game.OnNavigateToEmergency(Patient(202));
 		Play.Do("frames 5");
 		Assert.Equal("Unable to find patient!", Play.Label("Notification/Text"));
+
+		// A drive built from the spawn passes over a cell whose data lists more destination slots
+		// than its prefab has.
+		iw.Cells["0_1"].destassets[0] = -1;
+		iw.Cells["0_1"].destassets.Add(0);
+		iw.BuildRoute(1);
+	}
+
+	[Fact]
+	public void AnOverpassShowsTheArrowOfARouteShownAgain()
+	{
+		IWOverpassIntersection overpass = new GameObject("Overpass").AddComponent<IWOverpassIntersection>();
+		overpass.Exits = IWDirection.IWNorth | IWDirection.IWSouth | IWDirection.IWEast;
+		overpass.ArrowStraightR = new GameObject("ArrowStraightR");
+		overpass.ShowDirectionArrow(IWDirection.IWSouth, IWDirection.IWNorth);
+		overpass.ShowDirectionArrow(IWDirection.IWSouth, IWDirection.IWNorth);
+		Assert.True(overpass.ArrowStraightR.activeSelf);
 	}
 }
