@@ -39,10 +39,10 @@ public class Job
 			
 			if (_targetes.Count > 0)
 			{
-				int rpm = _targetes[0].LastIndexOf(" ");
-				if (rpm >= 0)
+				int idx = _targetes[0].LastIndexOf(" ");
+				if (idx >= 0)
 				{
-					return _targetes[0].Substring(0, rpm);
+					return _targetes[0].Substring(0, idx);
 				}
 				return _targetes[0];
 			}
@@ -61,10 +61,10 @@ public class Job
 			
 			if (_targetes.Count > 0)
 			{
-				int rpm = _targetes[0].LastIndexOf(" ");
-				if (rpm >= 0)
+				int idx = _targetes[0].LastIndexOf(" ");
+				if (idx >= 0)
 				{
-					return _targetes[0].Substring(0, rpm);
+					return _targetes[0].Substring(0, idx);
 				}
 				return _targetes[0];
 			}
