@@ -104,11 +104,11 @@ public class SSTools
 		
 		if (recursive)
 		{
-			Transform child = go.transform;
+			Transform tf = go.transform;
 			
-			for (int i = 0; i < child.childCount; i++)
+			for (int i = 0; i < tf.childCount; i++)
 			{
-				IgnoreCollision (child.GetChild(i).gameObject, col, ignore, recursive);
+				IgnoreCollision (tf.GetChild(i).gameObject, col, ignore, recursive);
 			}
 		}
 	}
