@@ -259,16 +259,16 @@ public class GameDataProperties : MonoBehaviour
 					return w.Price;
 			}
 
-			foreach (UpgradeProperties w in v.Upgrades)
+			foreach (UpgradeProperties u in v.Upgrades)
 			{
-				if (w.ID == id)
-					return w.Price;
+				if (u.ID == id)
+					return u.Price;
 			}
 
-			foreach (LifeSupportProperties w in v.LifeSupportArray)
+			foreach (LifeSupportProperties l in v.LifeSupportArray)
 			{
-				if (w.ID == id)
-					return w.Price;
+				if (l.ID == id)
+					return l.Price;
 			}
 
             VehicleInputManager vim = v.Prefab.GetComponent<VehicleInputManager>();
