@@ -534,8 +534,7 @@ public class LocalPlayer
 			data.Remove("DeviceID");
 		}
 		
-        string stringdata = MiniJSONSS.Json.Serialize(data);
-		return stringdata;
+        return MiniJSONSS.Json.Serialize(data);
     }
 
 	public static string GetSaveSerial(string s,string key, string offset)
