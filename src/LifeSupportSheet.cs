@@ -37,14 +37,11 @@ public class LifeSupportSheet : SSMenuSheet
 		for (int i = 0; i < this.Mods.Length; i++)
 		{
 			GameObject go = this.Mods[i];
-			Tag component = go.GetComponent<Tag>();
-			GameObject gameObject = go;
-			Tag tag = component;
+			Tag tag = go.GetComponent<Tag>();
 			LifeSupportProperties lifeSupportProperties = this._vehicle.LifeSupportArray[i];
-			object objectValue = lifeSupportProperties;
 			// The item is stored on the button's Tag so later toggle callbacks can find it.
 			tag.ObjectValue = lifeSupportProperties;
-			this.UpdateButtonSprite(gameObject, (LifeSupportProperties)objectValue);
+			this.UpdateButtonSprite(go, lifeSupportProperties);
 		}
 		// Selecting the first slot shows its buy panel; it fires OnModSelected only when it was off,
 		// so the panel is filled here as well. Mods must not be empty.
@@ -93,8 +90,8 @@ public class LifeSupportSheet : SSMenuSheet
 		for (int i = 0; i < mods.Length; i++)
 		{
 			GameObject go = mods[i];
-			Tag component = go.GetComponent<Tag>();
-			this.UpdateButtonSprite(go, component.ObjectValue as LifeSupportProperties);
+			Tag tag = go.GetComponent<Tag>();
+			this.UpdateButtonSprite(go, tag.ObjectValue as LifeSupportProperties);
 		}
 	}
 
@@ -105,8 +102,8 @@ public class LifeSupportSheet : SSMenuSheet
 		// panel.
 		if (current.value)
 		{
-			Tag component = current.GetComponent<Tag>();
-			this._current = (component.ObjectValue as LifeSupportProperties);
+			Tag tag = current.GetComponent<Tag>();
+			this._current = (tag.ObjectValue as LifeSupportProperties);
 			this.UpdateBuySellInfo(this._current);
 		}
 	}
@@ -129,18 +126,18 @@ public class LifeSupportSheet : SSMenuSheet
 	{
 		// True when funds are short or the price is negative. A negative price can never be paid
 		// with funds.
-		bool flag = p.Price > this._local.Funds || p.Price < 0;
-		UILabel componentInChildren = this.BuySellBtn.GetComponentInChildren<UILabel>();
+		bool locked = p.Price > this._local.Funds || p.Price < 0;
+		UILabel label = this.BuySellBtn.GetComponentInChildren<UILabel>();
 		if (p.Owned)
 		{
-			componentInChildren.text = "拥有";
-			componentInChildren.color = this.DefaultColor;
+			label.text = "拥有";
+			label.color = this.DefaultColor;
 			this.ItemPrice.text = string.Empty;
 		}
 		else
 		{
-			componentInChildren.text = "买";
-			componentInChildren.color = Color.green;
+			label.text = "买";
+			label.color = Color.green;
 			if (p.Price > 0)
 			{
 				this.ItemPrice.text = "$" + p.Price.ToString();
@@ -149,10 +146,10 @@ public class LifeSupportSheet : SSMenuSheet
 			{
 				this.ItemPrice.text = string.Empty;
 			}
-			WidgetHelper component = this.Locked.GetComponent<WidgetHelper>();
+			WidgetHelper helper = this.Locked.GetComponent<WidgetHelper>();
 			if (p.Price > this._local.Funds)
 			{
-				(component.Widgets[0] as UILabel).text = "$" + (p.Price - this._local.Funds).ToString() + " 需要";
+				(helper.Widgets[0] as UILabel).text = "$" + (p.Price - this._local.Funds).ToString() + " 需要";
 			}
 			else
 			{
@@ -161,24 +158,24 @@ public class LifeSupportSheet : SSMenuSheet
 					if (!string.IsNullOrEmpty(p.IAPId))
 					{
 						Product product = IAPManager.Instance.GetProduct(p.IAPId);
-						(component.Widgets[0] as UILabel).text = product.metadata.localizedDescription;
+						(helper.Widgets[0] as UILabel).text = product.metadata.localizedDescription;
 					}
 					else
 					{
-						(component.Widgets[0] as UILabel).text = string.Empty;
+						(helper.Widgets[0] as UILabel).text = string.Empty;
 					}
 				}
 				else
 				{
-					(component.Widgets[0] as UILabel).text = string.Empty;
+					(helper.Widgets[0] as UILabel).text = string.Empty;
 				}
 			}
 		}
 		// The in-app purchase button appears for any unowned item that has an IAPId, whatever its
 		// price.
 		this.BuyIAP.SetActive(!string.IsNullOrEmpty(p.IAPId) && !p.Owned);
-		this.Locked.SetActive(flag && !p.Owned);
-		this.BuySellBtn.isEnabled = (!p.Owned && !flag);
+		this.Locked.SetActive(locked && !p.Owned);
+		this.BuySellBtn.isEnabled = (!p.Owned && !locked);
 		this.BuySellBtn.UpdateColor(true);
 		this.LifeSupport.Set(p);
 	}
@@ -191,7 +188,7 @@ public class LifeSupportSheet : SSMenuSheet
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
 		dictionary.Add("itemid", this._current.ID);
 		dictionary.Add("id", this._local.ActiveProfile.ID);
-		this._api.SendRequest("/buyitem/", dictionary, new APIManager._ResponseCallback(this.BuyItemCallback), null);
+		this._api.SendRequest("/buyitem/", dictionary, this.BuyItemCallback, null);
 	}
 
 	private void BuyItemCallback(APIResponse r)
@@ -200,8 +197,8 @@ public class LifeSupportSheet : SSMenuSheet
 		{
 			// Funds and item come from the server response, not from local state.
 			this._local.Funds = SSTools.GetDictInt("funds", r.Dict);
-			int dictInt = SSTools.GetDictInt("itemid", r.Dict);
-			LifeSupportProperties lifeSupport = this._vehicle.GetLifeSupport(dictInt);
+			int itemId = SSTools.GetDictInt("itemid", r.Dict);
+			LifeSupportProperties lifeSupport = this._vehicle.GetLifeSupport(itemId);
 			lifeSupport.Owned = true;
 			// The panel is refreshed only if that item is still selected; the player may have
 			// switched items while waiting.
@@ -213,16 +210,16 @@ public class LifeSupportSheet : SSMenuSheet
 			this._manager.Notification.Add("You bought '" + lifeSupport.Name + "'", true);
 			this.UpdateFunds();
 			this.UpdateUpgradeButtons();
-			int num = 0;
+			int ownedCount = 0;
 			foreach (LifeSupportProperties lifeSupportProperties in this._vehicle.LifeSupportArray)
 			{
 				if (lifeSupportProperties.Owned)
 				{
-					num++;
+					ownedCount++;
 				}
 			}
 			// Only life-support items have been counted so far.
-			if (num == this._vehicle.LifeSupportArray.Length)
+			if (ownedCount == this._vehicle.LifeSupportArray.Length)
 			{
 				AchievementManager.Instance.Report("life_support", true);
 			}
@@ -234,10 +231,10 @@ public class LifeSupportSheet : SSMenuSheet
 				{
 					// Counting continues from the life-support total. With 4 life-support items
 					// and 3 upgrades, "max" needs all 7 owned.
-					num++;
+					ownedCount++;
 				}
 			}
-			if (num == this._vehicle.Upgrades.Length + this._vehicle.LifeSupportArray.Length)
+			if (ownedCount == this._vehicle.Upgrades.Length + this._vehicle.LifeSupportArray.Length)
 			{
 				AchievementManager.Instance.Report("max", true);
 			}
@@ -260,8 +257,8 @@ public class LifeSupportSheet : SSMenuSheet
 		if (r.IsResponseSuccess())
 		{
 			this._local.Funds = SSTools.GetDictInt("funds", r.Dict);
-			int dictInt = SSTools.GetDictInt("itemid", r.Dict);
-			LifeSupportProperties lifeSupport = this._vehicle.GetLifeSupport(dictInt);
+			int itemId = SSTools.GetDictInt("itemid", r.Dict);
+			LifeSupportProperties lifeSupport = this._vehicle.GetLifeSupport(itemId);
 			lifeSupport.Owned = false;
 			if (this._current == lifeSupport)
 			{
