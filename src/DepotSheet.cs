@@ -24,11 +24,9 @@ public class DepotSheet : SSMenuSheet {
         base.ActivateSheet();
         foreach (GameObject o in DepotMods) {
             Tag t = o.GetComponent<Tag>();
-            GameObject g = o;
-            Tag t2 = t;
             DepotProperties depotProperties = _data.GetDepotMod(t.IntValue);
-            t2.ObjectValue = depotProperties;
-            UpdateButtonSprite(g, depotProperties);
+            t.ObjectValue = depotProperties;
+            UpdateButtonSprite(o, depotProperties);
         }
         // This selects the first part so the buy panel shows its details.
         DepotMods[0].GetComponent<UIToggle>().value = true;
@@ -74,7 +72,7 @@ public class DepotSheet : SSMenuSheet {
         // A negative price marks an item that cannot be bought with funds. That case and an
         // unowned dependency both show the Locked panel and disable the buy button.
         bool dependsOn = (p.DependsOn != null && !p.DependsOn.Owned);
-        bool notEnoughFunds = ((p.Price > _local.Funds || p.Price < 0) || dependsOn);
+        bool locked = ((p.Price > _local.Funds || p.Price < 0) || dependsOn);
         UILabel label = BuySellBtn.GetComponentInChildren<UILabel>();
         if (p.Owned) {
             label.text = "拥有";
@@ -106,8 +104,8 @@ public class DepotSheet : SSMenuSheet {
         // The in-app purchase button shows for any unowned part that has an IAPId, whatever its
         // price.
         BuyIAP.SetActive((!string.IsNullOrEmpty(p.IAPId) && !p.Owned));
-        Locked.SetActive(notEnoughFunds && !p.Owned);
-        BuySellBtn.isEnabled = !p.Owned && !notEnoughFunds;
+        Locked.SetActive(locked && !p.Owned);
+        BuySellBtn.isEnabled = !p.Owned && !locked;
         BuySellBtn.UpdateColor(true);
     }
 
