@@ -42,17 +42,17 @@ public class LCDUpgrade : MonoBehaviour
 		{
 			if (p.Engine.TorqueCurve != null)
 			{
-				int num;
-				int num2;
-				EngineData.GetMaxPower(p.Engine.TorqueCurve, out num, out num2);
+				int power;
+				int rpm;
+				EngineData.GetMaxPower(p.Engine.TorqueCurve, out power, out rpm);
 				// "+" is added only for positive power; a negative number already carries its own
 				// minus sign.
-				if (num > 0)
+				if (power > 0)
 				{
 					text += "+";
 				}
-				text = text + num.ToString() + "生命";
-				text = text + " @" + num2.ToString() + "每分钟转速";
+				text = text + power.ToString() + "生命";
+				text = text + " @" + rpm.ToString() + "每分钟转速";
 			}
 			if (p.Engine.FuelConsumption != 0f)
 			{
@@ -84,10 +84,9 @@ public class LCDUpgrade : MonoBehaviour
 			{
 				text += ", ";
 			}
-			string text2 = text;
 			text = string.Concat(new string[]
 			{
-				text2,
+				text,
 				p.Gearbox.FinalDrive.ToString(),
 				" 最后转速, ",
 				p.Gearbox.ShiftTime.ToString(),

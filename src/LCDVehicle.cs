@@ -21,15 +21,15 @@ public class LCDVehicle : MonoBehaviour
 		if (vp && drive)
 		{
 			TorqueCurveData[] torqueCurve = vp.GetTorqueCurve();
-			int num;
-			int num2;
-			// num and num2 are reused. Power must be shown before GetMaxTorque overwrites them
+			int peak;
+			int rpm;
+			// peak and rpm are reused. Power must be shown before GetMaxTorque overwrites them
 			// below.
-			EngineData.GetMaxPower(torqueCurve, out num, out num2);
+			EngineData.GetMaxPower(torqueCurve, out peak, out rpm);
 			this.VehicleName.text = vp.Name;
-			this.EnginePower.text = num + "生命";
-			EngineData.GetMaxTorque(torqueCurve, out num, out num2);
-			this.Property1.text = num + "娜姆";
+			this.EnginePower.text = peak + "生命";
+			EngineData.GetMaxTorque(torqueCurve, out peak, out rpm);
+			this.Property1.text = peak + "娜姆";
 			// Same rule as the upgrade panel: two gearRatios entries are not counted.
 			this.Property2.text = (drive.gearRatios.Length - 2).ToString() + " 齿轮";
 			this.Property3.text = vp.Patients.ToString() + ((vp.Patients != 1) ? " 病人" : " 病人");
