@@ -41,7 +41,7 @@ public class UpgradeSheet : SSMenuSheet
             // Button i is bound to upgrade i, so the vehicle needs at least as many upgrades as
             // UpgradeMods has entries.
             var        upg   = _vehicle.Upgrades[i];
-            t.ObjectValue    = upg as System.Object;
+            t.ObjectValue    = upg;
             t.IntValue       = i;
 
             UpdateButtonSprite(go, upg);
@@ -182,10 +182,8 @@ public class UpgradeSheet : SSMenuSheet
                 if (string.IsNullOrEmpty(p.IAPId) == false)
                 {
                     // Label text comes from the store's localized product description.
-                    Product p2 = IAPManager.Instance.GetProduct(p.IAPId);
-                    string str = p2.metadata.localizedDescription;
-
-                    (w.Widgets[0] as UILabel).text = str;
+                    Product product = IAPManager.Instance.GetProduct(p.IAPId);
+                    (w.Widgets[0] as UILabel).text = product.metadata.localizedDescription;
                 }
                 else
                     (w.Widgets[0] as UILabel).text = string.Empty;

@@ -140,7 +140,7 @@ public class VehiclesSheet : SSMenuSheet {
 			
 			if(vp.UnlockValue > _local.Patients)
 			{
-				((locktext.Widgets[0] as UILabel)).text = (vp.UnlockValue - _local.Patients) + " 火， $" + vp.Price;
+				(locktext.Widgets[0] as UILabel).text = (vp.UnlockValue - _local.Patients) + " 火， $" + vp.Price;
 			}
 			else if(vp.Price > _local.Funds)
 			{

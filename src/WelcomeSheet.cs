@@ -344,7 +344,7 @@ public class WelcomeSheet : SSMenuSheet
                     vp.Owned = true;
                     vp.Patients = patients;
                     vp.Mileage = mileage; 
-                    _local.TotalMileage += (int)mileage;
+                    _local.TotalMileage += mileage;
                     _local.TotalFuelConsumed += fuelconsume;
                     if (firstVP == null) firstVP = vp;
                 }
