@@ -29,8 +29,8 @@ public class LanguageSelection : MonoBehaviour
 		{
 			this.mList.Clear();
 			int i = 0;
-			int num = Localization.knownLanguages.Length;
-			while (i < num)
+			int count = Localization.knownLanguages.Length;
+			while (i < count)
 			{
 				this.mList.items.Add(Localization.knownLanguages[i]);
 				i++;

@@ -43,23 +43,23 @@ public class NumberDisplay : MonoBehaviour
 		}
 		else
 		{
-			int number2 = number;
+			int rest = number;
 			int counter = 0;
 			for(int i = 0; i < Numbers.Length; i++)
 			{
-				int t1 = number2 % 10;
+				int digit = rest % 10;
 
 				// Leading zeros are blank. With 4 slots, 305 shows 5, 0, 3 and a blank.
-				if(number2 == 0)
+				if(rest == 0)
 				{
 					Numbers[counter++].GetComponent<Renderer>().material = NumberNone;
 				}
 				else
 				{
-					Numbers[counter++].GetComponent<Renderer>().material = NumberMaterials[t1];
+					Numbers[counter++].GetComponent<Renderer>().material = NumberMaterials[digit];
 				}
 
-				number2 /= 10;
+				rest /= 10;
 			}
 		}
 	}
