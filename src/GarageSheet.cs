@@ -134,14 +134,14 @@ public class GarageSheet : SSMenuSheet
 		}
 
 		// 延迟执行的协程
-		StartCoroutine(SetCameraZAfterDelay1());
+		StartCoroutine(SetAccessoriesCameraAfterDelay());
 	}
 
 	/// <summary>
 	/// After 1 s this sets an absolute camera position and rotation, replacing wherever the
 	/// accessories path ended.
 	/// </summary>
-	private IEnumerator SetCameraZAfterDelay1()
+	private IEnumerator SetAccessoriesCameraAfterDelay()
 	{
 		yield return new WaitForSeconds(1f);
 		cam.transform.position = new Vector3(
@@ -209,13 +209,13 @@ public class GarageSheet : SSMenuSheet
 	{
 		base.OnPrevButton();
 		// 延迟执行的协程
-		StartCoroutine(SetCameraZAfterDelay2());
+		StartCoroutine(SetCameraRotationAfterDelay());
 	}
 
 	/// <summary>
 	/// After 1.7 s only the camera yaw changes, to -122; position is left as is.
 	/// </summary>
-	private IEnumerator SetCameraZAfterDelay2()
+	private IEnumerator SetCameraRotationAfterDelay()
 	{
 		yield return new WaitForSeconds(1.7f);
 		cam.transform.rotation = Quaternion.Euler(new Vector3( 0 , -122 , 0 ));

@@ -308,14 +308,14 @@ public class LifeSupportSheet : SSMenuSheet
 	{
 		base.OnPrevButton();
 
-		StartCoroutine(SetCameraZAfterDelay());
+		StartCoroutine(SetCameraRotationAfterDelay());
 	}
 
 	/// <summary>
 	/// Waits 1.3 s after going back, then sets the camera to a fixed yaw of -80°. It is dropped if
 	/// this GameObject is deactivated first.
 	/// </summary>
-	private IEnumerator SetCameraZAfterDelay()
+	private IEnumerator SetCameraRotationAfterDelay()
 	{
 		yield return new WaitForSeconds(1.3f);
 		cam.transform.rotation = Quaternion.Euler(new Vector3(0f, -80f, 0f));

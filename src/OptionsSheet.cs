@@ -63,7 +63,7 @@ public class OptionsSheet : MenuSheet
 
 
         // The camera is reset 1.7 s after leaving, whether or not anything changed.
-        StartCoroutine(SetCameraZAfterDelay2());
+        StartCoroutine(SetCameraRotationAfterDelay());
 
 
 		if(_changed)
@@ -198,7 +198,7 @@ public class OptionsSheet : MenuSheet
 	{
 	}
 
-    private IEnumerator SetCameraZAfterDelay2()
+    private IEnumerator SetCameraRotationAfterDelay()
     {
         yield return new WaitForSeconds(1.7f);
 

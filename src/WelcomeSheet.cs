@@ -194,10 +194,10 @@ public class WelcomeSheet : SSMenuSheet
         {
             GarageAnim.PlayForward();
             _saveState = _local.GetSaveForServer(_data);
-            StartCoroutine(SetCameraZAfterDelay(  ) );
+            StartCoroutine(SetCameraRotationAfterDelay(  ) );
         }
     }
-    IEnumerator SetCameraZAfterDelay(  )
+    IEnumerator SetCameraRotationAfterDelay(  )
     {
         yield return new WaitForSeconds(1.5f);
         cam.transform.rotation = Quaternion.Euler(new Vector3(

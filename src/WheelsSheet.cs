@@ -300,13 +300,13 @@ public class WheelsSheet : SSMenuSheet {
     {
         base.OnPrevButton();
 
-		StartCoroutine(SetCameraZAfterDelay());
+		StartCoroutine(SetCameraRotationAfterDelay());
     }
 
     /// <summary>
     /// The rotation is set after 1.3 s and replaces the whole camera rotation, not just the yaw.
     /// </summary>
-    private IEnumerator SetCameraZAfterDelay()
+    private IEnumerator SetCameraRotationAfterDelay()
     {
         // 等待 1.3 秒
         yield return new WaitForSeconds(1.3f);
