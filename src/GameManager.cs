@@ -46,7 +46,7 @@ public class GameManager : MonoBehaviour
         	GameObject obj = GameObject.Find("_GameData_");
         	if (obj == null)
         	{
-        		obj = (GameObject)Instantiate(GameDataPrefab);
+        		obj = Instantiate(GameDataPrefab);
         		obj.name = "_GameData_";
         	}
 

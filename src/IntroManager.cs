@@ -19,7 +19,7 @@ public class IntroManager : MonoBehaviour
 	{
 		// The intro runs at 30 fps and keeps the screen awake.
 		Application.targetFrameRate = 30;
-		Screen.sleepTimeout = (int)UnityEngine.SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = UnityEngine.SleepTimeout.NeverSleep;
 
 	}
 	public void Start()

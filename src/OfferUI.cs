@@ -19,7 +19,7 @@ public class OfferUI : MonoBehaviour
 		TweenAlpha tweener = GetComponent<TweenAlpha>();
 		if(_onFinishedDelegate == null)
 		{
-			_onFinishedDelegate = new EventDelegate(new EventDelegate.Callback(OnFinished));
+			_onFinishedDelegate = new EventDelegate(OnFinished);
 		}
 
 		// Fades out and then deactivates. OnFinished removes the delegate so it runs only once.
