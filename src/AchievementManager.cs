@@ -59,10 +59,10 @@ public class AchievementManager
 
 		if(_as.ContainsKey(key))
 		{
-			BetterList<Achievement> array = _as[key];
+			BetterList<Achievement> list = _as[key];
 
-			for(int i = 0; i < array.Count; i++)
-				array[i].Report(key, args);
+			for(int i = 0; i < list.Count; i++)
+				list[i].Report(key, args);
 		}
 	}
 

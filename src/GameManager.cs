@@ -43,14 +43,14 @@ public class GameManager : MonoBehaviour
         // Reuses the existing "_GameData_" object so the persistent store isn't duplicated when
         // scenes reload, and instantiates the prefab only when none exists.
         get { if (_gamedata == null) {
-        	GameObject obj = GameObject.Find("_GameData_");
-        	if (obj == null)
+        	GameObject data = GameObject.Find("_GameData_");
+        	if (data == null)
         	{
-        		obj = Instantiate(GameDataPrefab);
-        		obj.name = "_GameData_";
+        		data = Instantiate(GameDataPrefab);
+        		data.name = "_GameData_";
         	}
 
-        	_gamedata = obj.GetComponent<GameDataProperties>();
+        	_gamedata = data.GetComponent<GameDataProperties>();
         } return _gamedata; }
     }
 
