@@ -1,7 +1,7 @@
 /*
  *	BabySteps: Deliver your first 100km on the road.
  * 
- *	distance = this.Mileage
+ *	distance = LocalPlayer.TotalMileage / 1000
  */
 
 public class Achievement_BabySteps : Achievement

@@ -1,7 +1,7 @@
 /*
  *	Beginner: Save 10 patients.
  * 
- *	total_patients = SaveableDoth.MedicalTimesUsed
+ *	total_patients = LocalPlayer.Patients
  */
 
 public class Achievement_Beginner : Achievement

@@ -1,7 +1,7 @@
 /*
  *	BigSpender: Buy vehicle, ventilator, hospital and driver for 50 000$ all at the same time.
  * 
- *	funds_spent = SaveableDoth.AmountSpent
+ *	funds_spent = APIManager.FundsSpent
  */
 public class Achievement_BigSpender : Achievement
 {

@@ -1,7 +1,7 @@
 /*
  *	ChrisCrash: Survive a 50kph crash while transporting a patient.
  * 
- *	crash = Drivable.VelocityLossCache (reset at crash going below threshold of 1)
+ *	crash = AmbulanceVehicle, km/h lost in one physics step (over 50)
  * 
  */
 

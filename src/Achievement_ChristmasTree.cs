@@ -1,7 +1,7 @@
 /*
  *	ChristmasTree: Light up 10 towns with cooperative rangers.
  * 
- *	beacons = BeaconGroup.OnBeaconStateChanged
+ *	beacons = APIManager, a beacons accessory bought
  */
 public class Achievement_ChristmasTree : Achievement
 {

@@ -1,7 +1,7 @@
 /*
  *	GasGuzzlers: Consume 5 000 litres of gasoline.
  * 
- *	fuel = Klak.VehicleCalculations.FuelUsed
+ *	fuel = LocalPlayer.TotalFuelConsumed * 10
  */
 public class Achievement_GasGuzzlers : Achievement
 {

@@ -1,7 +1,7 @@
 /*
  *	LifeSaver: Save your first patient.
  * 
- *	total_patients = SaveableDoth.MedicalTimesUsed
+ *	total_patients = LocalPlayer.Patients
  */
 
 public class Achievement_LifeSaver : Achievement

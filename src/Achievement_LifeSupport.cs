@@ -1,7 +1,7 @@
 /*
  *	LifeSupport: Save a patient using the ventilator.
  * 
- *	life_support = PatientController.IsBeingTreated
+ *	life_support = LifeSupportSheet, every life support item owned
  */
 
 public class Achievement_LifeSupport : Achievement

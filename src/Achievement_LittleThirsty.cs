@@ -1,7 +1,7 @@
 /*
  *	LittleThirsty: Consume 1 000 litres of gasoline.
  * 
- *	fuel = Klak.VehicleCalculations.FuelUsed
+ *	fuel = LocalPlayer.TotalFuelConsumed * 10
  */
 public class Achievement_LittleThirsty : Achievement
 {

@@ -1,7 +1,7 @@
 /*
  *	MaxedOut: Escape with over 200kph velocity.
  * 
- *	max = Diver.Front.MaximumVelocity  (reset at crash going below threshold of 1)
+ *	max = UpgradeSheet, LifeSupportSheet: every upgrade and life support item owned
  */
 
 public class Achievement_MaxedOut : Achievement

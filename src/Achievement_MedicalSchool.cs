@@ -1,7 +1,7 @@
 /*
  *	MedicalSchool: Save 50 patients.
  * 
- *	total_patients = SaveableDoth.MedicalTimesUsed
+ *	total_patients = LocalPlayer.Patients
  */
 
 public class Achievement_MedicalSchool : Achievement

@@ -1,7 +1,7 @@
 /*
  *	MyColor: Customize a vehicle's wear, lights, roof, lightbar, patterns and color.
  * 
- *	custom_color = DirectorControl.OnVehicleAppearanceChanged
+ *	custom_color = APIManager, a custom paint bought
  */
 
 public class Achievement_MyColor : Achievement

@@ -1,7 +1,7 @@
 /*
  *	NeedMoreMoney: Earn 30 000$.
  * 
- *	funds_earned = SaveableDoth.AmountEarned
+ *	funds_earned = APIManager.FundsEarned
  */
 
 public class Achievement_NeedMoreMoney : Achievement

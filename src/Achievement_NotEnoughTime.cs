@@ -1,9 +1,9 @@
 /*
  *	NotEnoughTime: Deliver a patient and fill up in less than 10 seconds
  * 
- *	fill_fuel = GUI.AnimationReference._isFillingFuel
- * 	time_remaining = Global.TimeRemaining
- *	patient_on_board = PatientController.IsDummyOnBoard
+ *	fill_fuel = IWGameManager, fuel bought
+ * 	time_remaining = PatientObjectData.LifeSupport at delivery
+ *	patient_on_board = IWGameManager, patient picked up (true) or delivered (false)
  */
 
 public class Achievement_NotEnoughTime : Achievement

@@ -1,7 +1,7 @@
 /*
  *	Paycheck: Earn 3 000$.
  * 
- *	funds_earned = SaveableDoth.AmountEarned
+ *	funds_earned = APIManager.FundsEarned
  */
 
 public class Achievement_Paycheck : Achievement

@@ -1,8 +1,8 @@
 /*
  *	Polished: Change your custom color in stylist while a patient is on board.
  *	
- *	wash = StyleSheet.OnStyleApply
- * 	patient_on_board = PatientController.IsDummyOnBoard
+ *	washed = IWGameManager, vehicle washed
+ * 	patient_on_board = IWGameManager, patient picked up (true) or delivered (false)
  */
 
 public class Achievement_Polished : Achievement

@@ -1,7 +1,7 @@
 /*
  *	RealDoctor: Save 250 patients.
  * 
- *	total_patients = SaveableDoth.MedicalTimesUsed
+ *	total_patients = LocalPlayer.Patients
  */
 
 public class Achievement_RealDoctor : Achievement

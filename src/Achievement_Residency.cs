@@ -1,7 +1,7 @@
 /*
  *	Residency: Save 100 patients.
  * 
- *	total_patients = SaveableDoth.MedicalTimesUsed
+ *	total_patients = LocalPlayer.Patients
  */
 
 public class Achievement_Residency : Achievement

@@ -1,7 +1,7 @@
 /*
  *	RoyalFlush: Drive all vehicles at the same time
  * 
- *	vehicle_count = ProgressManager.OnValueChange
+ *	vehicle_count = APIManager, vehicles owned
  */
 public class Achievement_RoyalFlush : Achievement
 {

@@ -1,7 +1,7 @@
 /*
  *	SaveTheWorld: Save 1 000 patients.
  * 
- *	total_patients = SaveableDoth.MedicalTimesUsed
+ *	total_patients = LocalPlayer.Patients
  */
 
 public class Achievement_SaveTheWorld : Achievement

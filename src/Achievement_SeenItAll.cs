@@ -1,7 +1,7 @@
 /*
  *	SeenItAll: Drive over 5 000km.
  * 
- *	distance = this.Mileage
+ *	distance = LocalPlayer.TotalMileage / 1000
  */
 public class Achievement_SeenItAll : Achievement
 {

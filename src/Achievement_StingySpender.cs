@@ -1,7 +1,7 @@
 /*
  *	StingySpender: Buy 10 000$ worth of accessories and vehicles.
  * 
- *	funds_spent = SaveableDoth.AmountSpent
+ *	funds_spent = APIManager.FundsSpent
  */
 public class Achievement_StingySpender : Achievement
 {

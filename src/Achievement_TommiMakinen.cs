@@ -1,7 +1,7 @@
 /*
  *	TommiMakinen: Travel in the vehicle at 160kph.
  * 
- *	speed = Mathf.RoundToInt(Marauder.MilesPerHour)
+ *	speed = Mathf.RoundToInt(drivetrain.FakeVeloKmh)
  */
 public class Achievement_TommiMakinen : Achievement
 {

@@ -1,7 +1,7 @@
 /*
  *	YesBooster: Drive with a booster on for 15 seconds.
  * 
- *	booster = VehicleBooster.Accelerate
+ *	booster = IWGameManager, "nbooster" of the delivery response
  */
 public class Achievement_YesBooster : Achievement
 {

@@ -1,7 +1,7 @@
 /*
  *	YouGotIt: Drive over 1 000km.
  * 
- *	distance = this.Mileage
+ *	distance = LocalPlayer.TotalMileage / 1000
  */
 public class Achievement_YouGotIt : Achievement
 {
