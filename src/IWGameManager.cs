@@ -126,7 +126,7 @@ public class IWGameManager : CarGameManager
             MainCamera.farClipPlane = 260;
         else
         {
-            MainCamera.farClipPlane = (float)GetLowQualityCameraFarClip();
+            MainCamera.farClipPlane = GetLowQualityCameraFarClip();
             _iw.AssetQuality = 1;
         }
 
