@@ -34,8 +34,8 @@ public class LevelLoader : MonoBehaviour
 		// ratio: 1920x1080 becomes 1280x720, fullscreen.
 		if (this._local.GameQuality == Quality.eLow && Screen.height >= 1080)
 		{
-			float num = (float)Screen.width / (float)Screen.height;
-			Screen.SetResolution(Mathf.RoundToInt(720f * num), 720, true);
+			float aspect = (float)Screen.width / (float)Screen.height;
+			Screen.SetResolution(Mathf.RoundToInt(720f * aspect), 720, true);
 		}
 		// Loading starts half a second after Awake. Update starts it once, then zeroes this.
 		this._loadStart = Time.time + 0.5f;
