@@ -110,8 +110,7 @@ public class IWCell : MonoBehaviour
 			}
 			else
 			{
-				TrafficWaypoint[] twl = _trafficNorthExits;
-				foreach(TrafficWaypoint tw in twl)
+				foreach(TrafficWaypoint tw in _trafficNorthExits)
 				{
 					if (tw != null)
 						tw.Destinations = null;
@@ -139,8 +138,7 @@ public class IWCell : MonoBehaviour
 			}
 			else
 			{
-				TrafficWaypoint[] twl = _trafficSouthExits;
-				foreach(TrafficWaypoint tw in twl)
+				foreach(TrafficWaypoint tw in _trafficSouthExits)
 				{
 					if (tw != null)
 						tw.Destinations = null;
@@ -168,8 +166,7 @@ public class IWCell : MonoBehaviour
 			}
 			else
 			{
-				TrafficWaypoint[] twl = _trafficWestExits;
-				foreach(TrafficWaypoint tw in twl)
+				foreach(TrafficWaypoint tw in _trafficWestExits)
 				{
 					if (tw != null)
 						tw.Destinations = null;
@@ -197,8 +194,7 @@ public class IWCell : MonoBehaviour
 			}
 			else
 			{
-				TrafficWaypoint[] twl = _trafficEastExits;
-				foreach(TrafficWaypoint tw in twl)
+				foreach(TrafficWaypoint tw in _trafficEastExits)
 				{
 					if (tw != null)
 						tw.Destinations = null;
@@ -657,9 +653,7 @@ public class IWCell : MonoBehaviour
 		
 		float xd = Origin.position.x - p.Transf.position.x;
 		float x = xd * xd;
-		float z1 = Origin.position.z;
-		float z2 = p.Transf.position.z;
-		float z = z1 - z2;
+		float z = Origin.position.z - p.Transf.position.z;
 		z *= z;
 
 		float dist = (x + z);
@@ -721,7 +715,7 @@ public class IWCell : MonoBehaviour
 								localpos.y += 0.25f;
 								n.Transf.parent = Transf;
 								n.Transf.localPosition = localpos;
-								n.SetTarget((NPCMovementTarget)ntp.Target);
+								n.SetTarget(ntp.Target);
 								ntp.NPC = n;
 							}
 						}
