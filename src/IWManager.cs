@@ -1355,7 +1355,7 @@ public class IWManager : MonoBehaviour
 				for (int i = 0; i < cd.destassets.Count && i < c.Destinations.Length; i++) {
 					if (cd.destassets[i] >= 0) {
 						IWDestination d = c.Destinations[i];
-						if (((int)d.AccessFrom & (int)rd.entry) > 0 && d.Type == type) {
+						if ((d.AccessFrom & rd.entry) > 0 && d.Type == type) {
 							rd.type = d.Type;
 							destCount--;
 							rd.path = path;
@@ -1562,7 +1562,7 @@ public class IWManager : MonoBehaviour
 				return;
 			}
 			foreach (IWDestination dest in c.Destinations) {
-				if (((int)dest.AccessFrom & (int)_routeTarget.entry) > 0 && dest.Type == _routeTarget.type) {
+				if ((dest.AccessFrom & _routeTarget.entry) > 0 && dest.Type == _routeTarget.type) {
 					_onTargetReached(new object[] { dest, _routeTarget, _routeIdx, _route.Count });
 					break;
 				}
@@ -1655,7 +1655,7 @@ public class IWManager : MonoBehaviour
 					}
 					if (_onNextTarget != null && pd.key == _routeTarget.key && pd.key == nextc.GetKey()) {
 						foreach (IWDestination dest in nextc.Destinations) {
-							if (((int)dest.AccessFrom & (int)_routeTarget.entry) > 0 && dest.Type == _routeTarget.type) {
+							if ((dest.AccessFrom & _routeTarget.entry) > 0 && dest.Type == _routeTarget.type) {
 								_onNextTarget(new object[] { dest, _routeTarget, _routeIdx, _route.Count });
 								break;
 							}
@@ -1905,7 +1905,7 @@ public class IWManager : MonoBehaviour
 			IWPathData pd = _pathPool[_pathPool.size - 1];
 			_pathPool.RemoveAt(_pathPool.size - 1);
 
-			if (pd.X == _routeTarget.x && pd.Y == _routeTarget.y && ((int)_routeTarget.entry & (int)pd.entry) > 0) {
+			if (pd.X == _routeTarget.x && pd.Y == _routeTarget.y && (_routeTarget.entry & pd.entry) > 0) {
 				List<IWPathData> result = new List<IWPathData>();
 				string wew = string.Empty;
 				// Each previous node's exit is set to the opposite of its successor's entry, so
@@ -1959,7 +1959,7 @@ public class IWManager : MonoBehaviour
 					// The target cell is only queued through a side its entry mask accepts, so a
 					// path never arrives at the target from the wrong side.
 					if (key == _routeTarget.key) {
-						if (((int)_routeTarget.entry & (int)IWDirection.IWSouth) > 0) {
+						if ((_routeTarget.entry & IWDirection.IWSouth) > 0) {
 							AddNewPathData(parent, parent.X, parent.Y + 1, IWDirection.IWSouth);
 						}
 					} else {
@@ -1973,7 +1973,7 @@ public class IWManager : MonoBehaviour
 				string key = parent.X + "_" + (parent.Y - 1);
 				if (!IsPathVisited(key, IWDirection.IWNorth)) {
 					if (key == _routeTarget.key) {
-						if (((int)_routeTarget.entry & (int)IWDirection.IWNorth) > 0) {
+						if ((_routeTarget.entry & IWDirection.IWNorth) > 0) {
 							AddNewPathData(parent, parent.X, parent.Y - 1, IWDirection.IWNorth);
 						}
 					} else {
@@ -1987,7 +1987,7 @@ public class IWManager : MonoBehaviour
 				string key = (parent.X + 1) + "_" + parent.Y;
 				if (!IsPathVisited(key, IWDirection.IWEast)) {
 					if (key == _routeTarget.key) {
-						if (((int)_routeTarget.entry & (int)IWDirection.IWEast) > 0) {
+						if ((_routeTarget.entry & IWDirection.IWEast) > 0) {
 							AddNewPathData(parent, parent.X + 1, parent.Y, IWDirection.IWEast);
 						}
 					} else {
@@ -2001,7 +2001,7 @@ public class IWManager : MonoBehaviour
 				string key = (parent.X - 1) + "_" + parent.Y;
 				if (!IsPathVisited(key, IWDirection.IWWest)) {
 					if (key == _routeTarget.key) {
-						if (((int)_routeTarget.entry & (int)IWDirection.IWWest) > 0) {
+						if ((_routeTarget.entry & IWDirection.IWWest) > 0) {
 							AddNewPathData(parent, parent.X - 1, parent.Y, IWDirection.IWWest);
 						}
 					} else {
