@@ -304,8 +304,7 @@ public class IWManager : MonoBehaviour
 			// the exit side. Generated neighbours can then be matched by lane count. Every new key
 			// gets all four direction lists, so later lookups by side never miss.
 			if (cell.IsExit(IWDirection.IWNorth)) {
-				object[] o = cell.TrafficNorthEntries;
-				int hashkey = SSTools.GetArrayLength(o);
+				int hashkey = SSTools.GetArrayLength(cell.TrafficNorthEntries);
 				if (!_line2entry.ContainsKey(hashkey)) {
 					Dictionary<IWDirection, List<int>> d = new Dictionary<IWDirection, List<int>>();
 					d.Add(IWDirection.IWNorth, new List<int>());
@@ -318,8 +317,7 @@ public class IWManager : MonoBehaviour
 			}
 
 			if (cell.IsExit(IWDirection.IWSouth)) {
-				object[] o = cell.TrafficSouthEntries;
-				int hashkey = SSTools.GetArrayLength(o);
+				int hashkey = SSTools.GetArrayLength(cell.TrafficSouthEntries);
 				if (!_line2entry.ContainsKey(hashkey)) {
 					Dictionary<IWDirection, List<int>> d = new Dictionary<IWDirection, List<int>>();
 					d.Add(IWDirection.IWNorth, new List<int>());
@@ -332,8 +330,7 @@ public class IWManager : MonoBehaviour
 			}
 
 			if (cell.IsExit(IWDirection.IWWest)) {
-				object[] o = cell.TrafficWestEntries;
-				int hashkey = SSTools.GetArrayLength(o);
+				int hashkey = SSTools.GetArrayLength(cell.TrafficWestEntries);
 				if (!_line2entry.ContainsKey(hashkey)) {
 					Dictionary<IWDirection, List<int>> d = new Dictionary<IWDirection, List<int>>();
 					d.Add(IWDirection.IWNorth, new List<int>());
@@ -346,8 +343,7 @@ public class IWManager : MonoBehaviour
 			}
 
 			if (cell.IsExit(IWDirection.IWEast)) {
-				object[] o = cell.TrafficEastEntries;
-				int hashkey = SSTools.GetArrayLength(o);
+				int hashkey = SSTools.GetArrayLength(cell.TrafficEastEntries);
 				if (!_line2entry.ContainsKey(hashkey)) {
 					Dictionary<IWDirection, List<int>> d = new Dictionary<IWDirection, List<int>>();
 					d.Add(IWDirection.IWNorth, new List<int>());
@@ -1265,8 +1261,7 @@ public class IWManager : MonoBehaviour
 							tmp.Reverse();
 							nrd.path = new BetterList<IWPathData>();
 							for (int j = 0; j < tmp.Count; j++) {
-								IWPathData pp = tmp[j];
-								nrd.path.Add(pp);
+								nrd.path.Add(tmp[j]);
 							}
 							results.Add(nrd);
 							// The search stops as soon as count routes have been found. If the
