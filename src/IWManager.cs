@@ -675,10 +675,10 @@ public class IWManager : MonoBehaviour
 	/// side has the given lane count. For example, a seed of 7 with 3 candidates picks index 1. A
 	/// lane count or side with no registered prefab throws.
 	/// </summary>
-	private int GetEntryCell(int lines, IWDirection entry, uint i)
+	private int GetEntryCell(int lines, IWDirection entry, uint seed)
 	{
 		List<int> l = _line2entry[lines][entry];
-		int idx = (int)(i % l.Count);
+		int idx = (int)(seed % l.Count);
 		return l[idx];
 	}
 
@@ -857,11 +857,11 @@ public class IWManager : MonoBehaviour
 			List<GameObject> prefabs = _assetPrefabs[type];
 			int idx = (int)(seed % prefabs.Count);
 			GameObject prefab = prefabs[idx];
-			IWAsset preba = prefab.GetComponent<IWAsset>();
-			if (!_assetCache.ContainsKey(preba.PrefabId)) {
-				_assetCache.Add(preba.PrefabId, new BetterList<IWAsset>());
+			IWAsset prefabAsset = prefab.GetComponent<IWAsset>();
+			if (!_assetCache.ContainsKey(prefabAsset.PrefabId)) {
+				_assetCache.Add(prefabAsset.PrefabId, new BetterList<IWAsset>());
 			}
-			BetterList<IWAsset> cache = _assetCache[preba.PrefabId];
+			BetterList<IWAsset> cache = _assetCache[prefabAsset.PrefabId];
 
 			if (cache.Count == 0) {
 				IWAsset newAsset = (Instantiate(prefab) as GameObject).GetComponent<IWAsset>();
@@ -1576,9 +1576,9 @@ public class IWManager : MonoBehaviour
 
 		// Determine players path
 		IWDirection ent = GetCellEntryFromWaypoint(wp, c);
-		int idx2 = 0;
-		for (; idx2 < _routeTarget.path.Count; idx2++) {
-			IWPathData pd = _routeTarget.path[idx2];
+		int idx = 0;
+		for (; idx < _routeTarget.path.Count; idx++) {
+			IWPathData pd = _routeTarget.path[idx];
 			if (pd.key == c.GetKey() && ent == pd.entry) {
 				break;
 			}
@@ -1586,7 +1586,7 @@ public class IWManager : MonoBehaviour
 
 		// The player's cell and entry side are not on the planned path, so a new path is searched
 		// from the current waypoint. An empty result leaves the path empty and shows no arrow.
-		if (idx2 == _routeTarget.path.Count) {
+		if (idx == _routeTarget.path.Count) {
 			PreparePathPool(wp, c);
 
 			_routeTarget.pathidx = 0;
@@ -1603,15 +1603,15 @@ public class IWManager : MonoBehaviour
 					_routeTarget.path.Add(pd);
 				}
 			}
-			idx2 = 0;
+			idx = 0;
 		}
 
-		if (idx2 >= 0) {
+		if (idx >= 0) {
 			if (_routeTarget.path.Count > 0) {
-				_routeTarget.pathidx = idx2;
-				IWPathData cpd = _routeTarget.path[idx2];
+				_routeTarget.pathidx = idx;
+				IWPathData cpd = _routeTarget.path[idx];
 				c.ShowDirectionArrow(ent, cpd.exit);
-				UpdateNextPathCell(idx2 + 1, null);
+				UpdateNextPathCell(idx + 1, null);
 			}
 		}
 		if (_onPathUpdated != null) {
@@ -1902,21 +1902,21 @@ public class IWManager : MonoBehaviour
 
 			if (pd.X == _routeTarget.x && pd.Y == _routeTarget.y && (_routeTarget.entry & pd.entry) > 0) {
 				List<IWPathData> result = new List<IWPathData>();
-				string wew = string.Empty;
+				string keys = string.Empty;
 				// Each previous node's exit is set to the opposite of its successor's entry, so
 				// every step in the result carries both its in side and its out side.
 				while (pd != null) {
-					if (wew.Length > 0) {
-						wew += ", ";
+					if (keys.Length > 0) {
+						keys += ", ";
 					}
-					wew += pd.key;
+					keys += pd.key;
 					result.Add(pd);
 					if (pd.prev != null) {
 						pd.prev.exit = GetOppositeDirection(pd.entry);
 					}
 					pd = pd.prev;
 				}
-				Debug.Log("Path: " + wew);
+				Debug.Log("Path: " + keys);
 				result.Reverse();
 				return result;
 			} else {
