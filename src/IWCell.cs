@@ -971,26 +971,26 @@ public class IWCell : MonoBehaviour
 		}
 		if (prefab != null)
 		{
-			GameObject obj = null;
+			GameObject arrow = null;
 			// Key is entry * 10 + exit, so each entry and exit pair caches its own arrow instance,
 			// created once and then reused by toggling it active.
 			int key = (int)cellentry * 10 + (int)cellexit;
 			
 			if (_directionArrows.ContainsKey(key))
-				obj = _directionArrows[key];
+				arrow = _directionArrows[key];
 			
-			if (obj == null)
+			if (arrow == null)
 			{
-				obj = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
-				obj.transform.parent = Transf;
-				obj.transform.localEulerAngles = new Vector3(0, roty, 0);
-				obj.transform.localPosition = new Vector3(0f, 2.9f, 0f);
-				_directionArrows.Add(key, obj);
+				arrow = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+				arrow.transform.parent = Transf;
+				arrow.transform.localEulerAngles = new Vector3(0, roty, 0);
+				arrow.transform.localPosition = new Vector3(0f, 2.9f, 0f);
+				_directionArrows.Add(key, arrow);
 			}
 			
-			obj.SetActive(true);
+			arrow.SetActive(true);
 			// Only the last shown arrow is tracked, so HideDirectionArrow hides just that one.
-			_activeDirectionArrow = obj;
+			_activeDirectionArrow = arrow;
 		}
 	}
 	

@@ -155,11 +155,11 @@ public class IWHospitalCell : IWIntersection
 
         for(int i = 0; i < _arrows[index].transform.childCount; i++)
         {
-            Transform obj = _arrows[index].transform.GetChild(i);
+            Transform child = _arrows[index].transform.GetChild(i);
             // Children within 90 degrees of the player's heading stay visible and the rest are
             // hidden, so only the arrows pointing roughly the way the player faces show.
-            float turn = SSTools.SidedAngle(obj.forward, IWPlayer.Instance.Transf.forward);
-            obj.gameObject.SetActive(Mathf.Abs(turn) < 90);
+            float turn = SSTools.SidedAngle(child.forward, IWPlayer.Instance.Transf.forward);
+            child.gameObject.SetActive(Mathf.Abs(turn) < 90);
         }
     }
 }

@@ -36,74 +36,74 @@ public class IWIntersection : IWCell
 
     public override void ShowDirectionArrow(IWDirection cellentry, IWDirection cellexit)
     {
-        // Same-side pairs such as north to north match no case, leaving obj null.
-        GameObject obj = null;
+        // Same-side pairs such as north to north match no case, leaving arrow null.
+        GameObject arrow = null;
 
         if(cellentry == IWDirection.IWNorth && cellexit == IWDirection.IWSouth)
         {
-            obj = N2S;
+            arrow = N2S;
         }
 
         if(cellentry == IWDirection.IWNorth && cellexit == IWDirection.IWWest)
         {
-            obj = N2W;
+            arrow = N2W;
         }
 
         if(cellentry == IWDirection.IWNorth && cellexit == IWDirection.IWEast)
         {
-            obj = N2E;
+            arrow = N2E;
         }
 
 
         if(cellentry == IWDirection.IWSouth && cellexit == IWDirection.IWNorth)
         {
-            obj = S2N;
+            arrow = S2N;
         }
 
         if(cellentry == IWDirection.IWSouth && cellexit == IWDirection.IWWest)
         {
-            obj = S2W;
+            arrow = S2W;
         }
 
         if(cellentry == IWDirection.IWSouth && cellexit == IWDirection.IWEast)
         {
-            obj = S2E;
+            arrow = S2E;
         }
 
 
         if(cellentry == IWDirection.IWEast && cellexit == IWDirection.IWSouth)
         {
-            obj = E2S;
+            arrow = E2S;
         }
 
         if(cellentry == IWDirection.IWEast && cellexit == IWDirection.IWWest)
         {
-            obj = E2W;
+            arrow = E2W;
         }
 
         if(cellentry == IWDirection.IWEast && cellexit == IWDirection.IWNorth)
         {
-            obj = E2N;
+            arrow = E2N;
         }
 
 
         if(cellentry == IWDirection.IWWest && cellexit == IWDirection.IWSouth)
         {
-            obj = W2S;
+            arrow = W2S;
         }
 
         if(cellentry == IWDirection.IWWest && cellexit == IWDirection.IWNorth)
         {
-            obj = W2N;
+            arrow = W2N;
         }
 
         if(cellentry == IWDirection.IWWest && cellexit == IWDirection.IWEast)
         {
-            obj = W2E;
+            arrow = W2E;
         }
 
         // When no arrow matches, the current arrow is left as it is rather than cleared.
-        if(obj != null)
+        if(arrow != null)
         {
             // The previous arrow is hidden before the new one is shown, so exactly one arrow stays
             // lit; picking the same arrow again leaves it shown.
@@ -112,9 +112,9 @@ public class IWIntersection : IWCell
                 _activeDirectionArrow.SetActive(false);
             }
 
-            obj.SetActive(true);
+            arrow.SetActive(true);
 
-            _activeDirectionArrow = obj;
+            _activeDirectionArrow = arrow;
         }
     }
 
