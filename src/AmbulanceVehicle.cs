@@ -8,7 +8,7 @@ public class AmbulanceVehicle : VehicleInputManager
 	public GameObject InteriorLight;
 	SSTools.CallbackArg _onCompleted;
 	PatientUI _pui;
-	vp_Timer _temp;
+	vp_Timer _loadingTimer;
 	IWPatient _patient;
 	float _prevspeed;
 	int _prevDistance;
@@ -76,7 +76,7 @@ public class AmbulanceVehicle : VehicleInputManager
 			Patient.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterials = _patient.PatientRenderer.sharedMaterials;
 		OpenDoors();
 		CloseDoors();
-		_temp = vp_Timer.In(2, delegate()
+		_loadingTimer = vp_Timer.In(2, delegate()
 		{
 			_patient.EnableTrigger = false;
 			SetDoorSpring(800);

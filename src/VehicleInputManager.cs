@@ -666,13 +666,13 @@ public class VehicleInputManager : CarController
     {
         object[] parms = arg as object[];
 
-        int matchid = (int)parms[2];
-        int targetid = (int)parms[3];
-        Debug.Log("OnIWTargetReached: " + matchid.ToString() + ", " + targetid.ToString());
+        int routeIdx = (int)parms[2];
+        int routeCount = (int)parms[3];
+        Debug.Log("OnIWTargetReached: " + routeIdx.ToString() + ", " + routeCount.ToString());
 
         // Moves the route on to the next target until the last one, then clears the route.
-        if(matchid + 1 < targetid)
-            _iw.SetRouteTarget(matchid + 1);
+        if(routeIdx + 1 < routeCount)
+            _iw.SetRouteTarget(routeIdx + 1);
         else
             _iw.ClearRoute();
     }
