@@ -549,7 +549,7 @@ public class VehicleInputManager : CarController
         SetSuspensionProperties(rb.mass, 1f, 1.1f);
 
         _iw = IWManager.Instance;
-        // Subscribed on every Initialize and never removed in the code shown, so calling it
+        // Subscribed on every Initialize and never removed, so calling it
         // repeatedly or destroying the vehicle leaves extra handlers behind.
         _iw.OnTargetReached += OnIWTargetReached;
 
@@ -887,7 +887,7 @@ public class VehicleInputManager : CarController
 
         foreach (Renderer shadow in ShadowCasters)
         {
-            ((Renderer)shadow.transform.parent.GetComponent<Renderer>()).receiveShadows = !active;
+            shadow.transform.parent.GetComponent<Renderer>().receiveShadows = !active;
             shadow.enabled = !active;
         }
     }
