@@ -17,7 +17,7 @@ public class Rain : MonoBehaviour
 	private bool _raining;
 	private bool _paused;
 	private bool _firstPerson;
-	private int _wipers;
+	private int _wiperLevel;
 	private float _wipePhase;
 	private Quaternion[] _wiperRest;
 
@@ -58,9 +58,9 @@ public class Rain : MonoBehaviour
 	/// </summary>
 	public int SwitchWipers()
 	{
-		_wipers = (_wipers + 1) % WiperSpeeds.Length;
+		_wiperLevel = (_wiperLevel + 1) % WiperSpeeds.Length;
 
-		return _wipers;
+		return _wiperLevel;
 	}
 
 	/// <summary>
@@ -74,9 +74,9 @@ public class Rain : MonoBehaviour
 
 	void Update()
 	{
-		if (_wipers > 0)
+		if (_wiperLevel > 0)
 		{
-			_wipePhase += Time.deltaTime * WiperSpeeds[_wipers];
+			_wipePhase += Time.deltaTime * WiperSpeeds[_wiperLevel];
 		}
 		else if (_wipePhase > 0f)
 		{
