@@ -34,8 +34,6 @@ public class IWDepot : IWAsset {
 	protected void Update() {
 		// Checks the position once a second instead of on every frame.
 		if(Time.time > this._time) {
-			GameManager.Instance();
-			
 			this._time = Time.time + 1f;
 			
 			IWPlayer player = IWPlayer.Instance;
