@@ -53,7 +53,7 @@ public class IWPatient : IWAsset
         base.Show(visible && _visible);
     }
 
-    public void Initialize(PatientObjectData fod)
+    public void Initialize(PatientObjectData pod)
     {
         
     }

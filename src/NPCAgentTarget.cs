@@ -6,34 +6,34 @@ public class NPCAgentTarget : MonoBehaviour
 {
     public int AgentLimit = 1;
 
-    HashSet<NPCAgent> _agent = new HashSet<NPCAgent>();
+    HashSet<NPCAgent> _agents = new HashSet<NPCAgent>();
 
     public bool IsAvailable()
     {
         // Free while fewer agents than AgentLimit hold it; a limit of zero or less makes it never
         // available.
-        return _agent.Count < AgentLimit;
+        return _agents.Count < AgentLimit;
     }
 
     public bool IsAgentTarget(NPCAgent agent)
     {
-        return _agent.Contains(agent);
+        return _agents.Contains(agent);
     }
 
     public bool AddAgent(NPCAgent agent)
     {
         // Does not check IsAvailable, so callers must; returns false when the agent already holds
         // it.
-        return _agent.Add(agent);
+        return _agents.Add(agent);
     }
 
     public bool RemoveAgent(NPCAgent agent)
     {
-        return _agent.Remove(agent);
+        return _agents.Remove(agent);
     }
 
     public int GetAgentCount()
     {
-        return _agent.Count;
+        return _agents.Count;
     }
 }
