@@ -22,8 +22,7 @@ public class IWEffectTrigger : IWAsset
 
 	public override object SerializeCustom ()
 	{
-		List<int> l = new List<int>() { this.Outdoors ? 1 : 0, !this.Snow ? 1 : 2 };
-		return l;
+		return new List<int>() { this.Outdoors ? 1 : 0, !this.Snow ? 1 : 2 };
 	}
 
 	private void OnTriggerEnter(Collider other) {

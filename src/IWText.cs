@@ -58,8 +58,7 @@ public class IWText : IWAsset
 		Scale = (float)Convert.ToDouble(clist[3]);
 		
 		// set accordingly
-		Vector3 sc = _scale * Scale;
-		Transf.localScale = sc;
+		Transf.localScale = _scale * Scale;
 		
 		_update = true;
 	}
