@@ -138,7 +138,7 @@ public class IWMinimap : MonoBehaviour
                 // The world offset is scaled by Size / 108, which treats 108 world units as one
                 // cell; x and z swap and x is negated so the map matches the camera layout used
                 // while rendering.
-                Vector3 shift = new Vector3(ppos.z * (float)Size / 108.0f, -ppos.x * (float)Size / 108.0f, 0);
+                Vector3 shift = new Vector3(ppos.z * Size / 108.0f, -ppos.x * Size / 108.0f, 0);
                 foreach (IWMinimapCellData d in _minimapCells)
                 {
                     d.MinimapCell.localPosition = d.BasePos + shift;
