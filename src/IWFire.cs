@@ -77,17 +77,17 @@ public class IWFire : IWAsset
 
             // A burned fire gets zero size and speed at once. Lifetime keeps a floor of 0.5
             // because of the lerp toward 1.
-            float fast = fod.Burned ? 0 : 1;
+            float strength = fod.Burned ? 0 : 1;
 
             for (int k = 0; k < Particles.Length; k++)
             {                
                 var main = Particles[k].main;
                 ParticleSettings v = PS[k];                
-                main.startSizeMultiplier = v._sizemul * fast;
-                main.startSpeedMultiplier = v._speedmul * fast;
+                main.startSizeMultiplier = v._sizemul * strength;
+                main.startSpeedMultiplier = v._speedmul * strength;
                 // Lifetime is halfway between the scaled base and 1, e.g. base 2 at full strength
                 // gives 1.5 and at zero gives 0.5.
-                main.startLifetimeMultiplier = Mathf.Lerp(v._lifemul * fast ,1,0.5f);                
+                main.startLifetimeMultiplier = Mathf.Lerp(v._lifemul * strength ,1,0.5f);                
 
            }
 
