@@ -152,7 +152,7 @@ public class IWClimate : MonoBehaviour {
 			}
 		}
 		this.SetClimate(_from, _to);
-		this._timeTimer = vp_Timer.In(1f/1f, this.OnTime, 1, 0);
+		this._timeTimer = vp_Timer.In(1f, this.OnTime, 1, 0);
 	}
 
 	private void SetClimate(IWClimateData from, IWClimateData to) {
