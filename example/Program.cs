@@ -187,7 +187,7 @@ public static class Program
 		}
 		Vector3 point = new Vector3(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture),
 			float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture), 0f);
-		UICamera.helperLastHit.point = point;
+		UICamera.lastHit.point = point;
 		if (go != _touched)
 		{
 			// A new touch lands here: it has not moved yet.

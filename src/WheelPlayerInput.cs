@@ -121,7 +121,7 @@ public class WheelPlayerInput : PlayerInput {
 		// landed. Touches within 0.1 units of the centre give an unstable angle and are ignored.
 		if (state) {
 			var widget = _wheelWidget;
-			var hit = UICamera.helperLastHit;
+			var hit = UICamera.lastHit;
 			hit.point.z = 0;
 
 			if ((hit.point - widget.worldCenter).sqrMagnitude > 0.01f) {
@@ -132,7 +132,7 @@ public class WheelPlayerInput : PlayerInput {
 
 	void OnWheelDrag(GameObject go, Vector2 delta) {
 		UIWidget widget = _wheelWidget;
-		UIHelperHit hit = UICamera.helperLastHit;
+		RaycastHit hit = UICamera.lastHit;
 		hit.point.z = 0;
 
 		Debug.Log(hit.point + ", " + widget.worldCenter);

@@ -9,12 +9,7 @@ public class UICamera : MonoBehaviour
 	public static Vector3 lastWorldPosition = Vector3.zero;
 
 	/// <summary>
-	/// The last touch's hit, as the game's copy of NGUI records it for its touch helper.
+	/// The last touch's hit.
 	/// </summary>
-	public static UIHelperHit helperLastHit;
-}
-
-public struct UIHelperHit
-{
-	public Vector3 point;
+	public static RaycastHit lastHit;
 }
