@@ -430,8 +430,8 @@ public class LocalPlayer
 		{
 			string key = data["savekey"] as string;
 			string serial = data["ss"] as string;
-			byte[] datahaz = SSTools.GetBytes(stringdata);
-			stringdata = Encoding.UTF8.GetString(datahaz, 0, datahaz.Length);
+			byte[] bytes = SSTools.GetBytes(stringdata);
+			stringdata = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 			if(SSTools.GetBase64(SSTools.GetMD5(offset + "SS" + stringdata + offset)) == serial)
 			{
 				ActiveProfile.SaveKey = key;

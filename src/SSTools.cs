@@ -70,10 +70,10 @@ public class SSTools
 
 	public static float ElevationAngle(Vector3 target, Vector3 origin)
 	{
-		Vector3 vector = target - origin;
+		Vector3 dir = target - origin;
 		float angle;
-		Vector3 vector1 = new Vector3(vector.x, 0, vector.z);
-		angle = Vector3.Angle(vector, vector1);
+		Vector3 flat = new Vector3(dir.x, 0, dir.z);
+		angle = Vector3.Angle(dir, flat);
 		
 		if (angle > 90)
 		{
@@ -84,7 +84,7 @@ public class SSTools
 		}
 		
 		// Targets below origin give negative angles.
-		if (vector.y < 0){
+		if (dir.y < 0){
 			angle = -angle;
 		}
 		
